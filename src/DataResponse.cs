@@ -1,0 +1,4 @@
+//响应数据模块
+public class DataResponse : Game.Singleton<DataResponse>
+{
+}
