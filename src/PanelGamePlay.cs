@@ -197,7 +197,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 		StatisticsHelper.EnterLevel(currentLevelIndex, 
 			currentMode, 
 			LevelScoreMgr.Instance.GetStarCounts(currentLevelIndex,currentMode), 
-			success ? StatisticsHelper.EnterType.success_retry : StatisticsHelper.EnterType.failed_retry, 
+			success ? StatisticsHelper.EnterType.success_re : StatisticsHelper.EnterType.fail_re, 
 			LevelScoreMgr.Instance.HasPlayed(currentLevelIndex, currentMode));
 	}
 

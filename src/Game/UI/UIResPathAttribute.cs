@@ -1,6 +1,6 @@
 using System;
 
-using Game.UI.Core.UIAttributeTools;
+using Game.UI.Core;
 
 namespace Game.UI
 {

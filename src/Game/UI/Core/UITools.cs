@@ -29,7 +29,7 @@ namespace Game.UI.Core
             return null;
         }
 
-        public static Component GetOrAddComponent(GameObject go, Type type)
+        public static Component GetOrAddComponent(this GameObject go, Type type)
         {
             if (go != null)
             {
@@ -97,7 +97,7 @@ namespace Game.UI.Core
             return null;
         }
 
-        public static void AddChildToTarget(Transform target, Transform child, bool resetPosition = false, bool setLayerFromParent = false)
+        public static void AddChildToTarget(this Transform target, Transform child, bool resetPosition = false, bool setLayerFromParent = false)
         {
             if (target != null && child != null)
             {
