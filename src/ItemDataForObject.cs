@@ -230,9 +230,7 @@ public class FanData : ItemsData
         bc.size = Vec2.ToVector2(size);
 
         var ae = effector.GetComponent<AreaEffector2D>();
-        // Saved force is multiplied by 10 on restore but read back unscaled, so saving and loading
-        // repeatedly gives different values; e.g. 5 becomes 50, then 500.
-        ae.forceMagnitude = force * 10;
+        ae.forceMagnitude = force;
     }
 }
 #endregion

@@ -59,7 +59,7 @@ public class LevelEditIndexDes : MonoBehaviour
     /// <returns></returns>
     public int GetCurEditLevelID()
     {
-        return LevelHelper.GetLevelID(curEditLevelShow, gameDifficulty);
+        return LevelHelper.GetLevelID(curEditLevelIndex, gameDifficulty);
     }
 
 

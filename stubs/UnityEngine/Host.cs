@@ -23,6 +23,8 @@ namespace UnityEngine
         static float fixedAccumulator;
         internal static bool loading;
 
+        /// <summary>Every exception that reached the engine from a script, logged or not, as a player log would keep them.</summary>
+        public static readonly List<Exception> exceptions = new List<Exception>();
         /// <summary>Raised once a frame after the Update messages (tweens hook it).</summary>
         public static event Action Updated;
         /// <summary>Raised by Reset, after every object is destroyed (stand-ins clear their statics).</summary>
@@ -228,6 +230,7 @@ namespace UnityEngine
             behaviours.Clear();
             pendingDestroy.Clear();
             pendingScene = null;
+            exceptions.Clear();
             fixedAccumulator = 0;
             SceneManager.active = default;
             Time.timeScale = 1; Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = Time.timeSinceLevelLoad = 0;
@@ -267,7 +270,7 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
-        public static void LogException(Exception exception) => Write("Exception: ", exception);
+        public static void LogException(Exception exception) { Host.exceptions.Add(exception); Write("Exception: ", exception); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
     }
