@@ -266,7 +266,7 @@ public class LevelSystem : BaseSystem
     /// <summary> 预加载选关界面 </summary>
     public void PreLoadStage()
     {
-        UIManager.Instance.PreLoadWindow<PanelStageSelect>();
+        UIManager.Instance.PreLoadWindow<PanelStageScrollSelect>();
     }
 
     /// <summary> 显示选关界面 </summary>

@@ -265,7 +265,7 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
             gameObject.transform.SetParent(StageSelect);
             // Only the final page takes the remainder. For example, 14 levels give pages of 6, 6
             // and 2.
-            currentNumberInPage = (TotalPages == pageItr) ? leftNumberInPage : 6;
+            currentNumberInPage = (TotalPages == pageItr && !isPerfectNumberInPage) ? leftNumberInPage : 6;
             for (int j = 1; j <= currentNumberInPage; j++)
             {
                 GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(StageIconPrefab);

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows exactly one of the three difficulty backgrounds and keeps the in-game background hidden.
+/// Shows exactly one of the three difficulty backgrounds, or the in-game background alone (SetGameBG).
 /// </summary>
 public class SaveBGCamera : UnitySingleton<SaveBGCamera>
 {
@@ -29,7 +29,10 @@ public class SaveBGCamera : UnitySingleton<SaveBGCamera>
 
     public void SetGameBG()
     {
- 
+        gameBG.SetActive(true);
+        easyBG.SetActive(false);
+        normalBG.SetActive(false);
+        hardBG.SetActive(false);
     }
 
     /// <summary>

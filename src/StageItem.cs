@@ -91,10 +91,10 @@ public class StageItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 			return;
 		var levelSystem = AppSystem.GetSystem<LevelSystem> ();
 		levelSystem.SetEnterType (StatisticsHelper.EnterType.list, UnityEngine.Time.realtimeSinceStartup);
-		// ShowStage takes only the index, so the difficulty must already be set on the level
+		// ShowStage takes no difficulty, so the difficulty must already be set on the level
 		// system.
 		levelSystem.SetDifficulty (difficulty);
-		levelSystem.ShowStage (levelIndex);
+		levelSystem.ShowStage (levelIndex, false);
 		StatisticsHelper.EnterLevel (levelIndex, difficulty, LevelScoreMgr.Instance.GetStarCounts (levelIndex, difficulty), StatisticsHelper.EnterType.list, LevelScoreMgr.Instance.HasPlayed (levelIndex, difficulty));
 	}
 	public void ChangeMode (GameDifficulty _difficulty) {

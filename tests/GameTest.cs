@@ -14,8 +14,10 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Host.Reset();
+        FreshStatics.Reset();
         var assets = Path.Combine(temp, "Assets");
         CopyTree(Path.Combine(AppContext.BaseDirectory, "Assets"), assets);
+        CopyTree(Path.Combine(AppContext.BaseDirectory, "ProjectSettings"), Path.Combine(temp, "ProjectSettings"));
         Host.Configure(dataPath: assets, persistentDataPath: Path.Combine(temp, "persistent"), width: 1080, height: 1920, platform: RuntimePlatform.LinuxPlayer);
         Scenes.Register();
     }
