@@ -378,9 +378,6 @@ public class LevelCtr : MonoBehaviour
         // Reapplies stored positions to the existing objects instead of instantiating again, so a
         // retry restores the layout in place.
         LevelHelper.SetCameraAndItems(curLevelData, itemsRoot, firstShowCamRoot, mainCam);
-        if (resetCamera)
-            MoveFirstShowCamera();
-
         ClearScore();
 
 
@@ -391,6 +388,8 @@ public class LevelCtr : MonoBehaviour
         levelFailed = false;
         levelFinish = false;
         levelPassed = false;
+        if (resetCamera)
+            MoveFirstShowCamera();
 
         // The new ScoreInfo starts with zero stars and isPass false, which clears the previous
         // attempt's result.
