@@ -41,6 +41,7 @@ public class SkinMgr : MonoBehaviour
     public void SetSkinIndex(int index)
     {
         curSkinIndex = index;
+        Game.Singleton<GameResponse>.Instance.onChangeSkin?.Invoke(index);
     }
 
 
