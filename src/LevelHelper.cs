@@ -153,13 +153,11 @@ public static class LevelHelper
         Debug.Log("save level : " + index);
 
 
-        // The config is written from the counts taken before this save, so a newly added file is
-        // not yet included.
         var levelConfigPath = Defines.levelScenePath + "LevelConfig.txt";
 
         using (StreamWriter sr = new StreamWriter(levelConfigPath, false))
         {
-            sr.Write(JsonMapper.ToJson(MapLevelInfo));
+            sr.Write(JsonMapper.ToJson(GetLevelCounts()));
         }
 
         Debug.Log("total lv counts : " + MapLevelInfo);

@@ -88,20 +88,20 @@ public struct Vec2
     public Vec2(float _x,float _y)
     {
         // Truncation, not rounding: 1.239 becomes 1.23 and -1.239 becomes -1.23.
-        x = (int)(_x * 100) / 100f;
-        y = (int)(_y * 100) / 100f;
+        x = (int)((decimal)_x * 100) / 100f;
+        y = (int)((decimal)_y * 100) / 100f;
     }
 
     public Vec2(Vector2 v)
     {
-        x = (int)(v.x * 100) / 100f;
-        y = (int)(v.y * 100) / 100f;
+        x = (int)((decimal)v.x * 100) / 100f;
+        y = (int)((decimal)v.y * 100) / 100f;
     }
 
     public Vec2(Vector3 v)
     {
-        x = (int)(v.x * 100) / 100f;
-        y = (int)(v.y * 100) / 100f;
+        x = (int)((decimal)v.x * 100) / 100f;
+        y = (int)((decimal)v.y * 100) / 100f;
     }
 
     public Vector2 ToVector2()
