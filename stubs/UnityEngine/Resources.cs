@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's asset side: Resources.Load from Application.dataPath/Resources
 // (text assets from files, prefabs from the plain JSON prefab files described in the README, art as
-// blank placeholder objects when a placeholder file of that name exists), and Instantiate as a deep
-// copy of a GameObject tree with its serialized fields, references inside the copy remapped.
+// blank placeholder objects when a placeholder file of that name exists; LoadAsync finishes on the next
+// frame step), and Instantiate as a deep copy of a GameObject tree with its serialized fields,
+// references inside the copy remapped.
 // No import pipeline, no binary asset formats, no real textures or sounds.
 using System;
 using System.Collections;
@@ -74,10 +75,14 @@ namespace UnityEngine
 
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+        // As in the player, an asynchronous load is never done in the frame that asks for it: it
+        // finishes during the next frame step, after the Update messages.
         public static ResourceRequest LoadAsync(string path, Type type)
         {
-            var request = new ResourceRequest { asset = Load(path, type) };
-            request.Finish();
+            var request = new ResourceRequest();
+            Action finish = null;
+            finish = () => { Host.Updated -= finish; request.asset = Load(path, type); request.Finish(); };
+            Host.Updated += finish;
             return request;
         }
         public static void UnloadAsset(Object assetToUnload) { foreach (var k in cache.Where(p => ReferenceEquals(p.Value, assetToUnload)).Select(p => p.Key).ToArray()) cache.Remove(k); }
@@ -136,9 +141,27 @@ namespace UnityEngine
         public static Type FindType(string name)
         {
             if (types.TryGetValue(name, out var t)) return t;
-            t = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(x => x != null).ToArray(); } })
-                .FirstOrDefault(x => x.FullName == name || x.Name == name && typeof(Object).IsAssignableFrom(x));
+            t = Search(name);
+            // The player has every script assembly loaded; .NET loads them on first use, so load the ones not yet used.
+            if (t == null && LoadReferences()) t = Search(name);
             return types[name] = t;
+        }
+
+        static Type Search(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(x => x != null).ToArray(); } })
+                .FirstOrDefault(x => x.FullName == name || x.Name == name && typeof(Object).IsAssignableFrom(x));
+
+        static bool LoadReferences()
+        {
+            var loaded = AppDomain.CurrentDomain.GetAssemblies();
+            var names = new HashSet<string>(loaded.Select(a => a.GetName().Name));
+            var queue = new Queue<Assembly>(loaded.Where(a => !a.IsDynamic));
+            bool any = false;
+            while (queue.Count > 0)
+                foreach (var r in queue.Dequeue().GetReferencedAssemblies())
+                    if (!r.Name.StartsWith("System") && !r.Name.StartsWith("Microsoft") && names.Add(r.Name))
+                        try { queue.Enqueue(Assembly.Load(r)); any = true; } catch (IOException) { }
+            return any;
         }
 
         public static void SetMember(object target, string name, JsonElement value, GameObject root)

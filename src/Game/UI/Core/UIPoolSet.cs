@@ -91,6 +91,7 @@ namespace Game.UI.Core
                 if (pool != null)
                 {
                     var obj = pool.Pop();//the object will be active in pool!!!
+                    if (obj == null) return null;
                     if (obj.poolContext == null)
                     {
                         obj.poolContext = new PoolContext();
