@@ -30,8 +30,6 @@ namespace UnityEngine
             if (typeof(T) == typeof(bool)) return (T)(object)ready.Contains(methodName);
             return default;
         }
-        public void CallStatic(string methodName, params object[] args) => calls.Add((methodName, args));
-        public T CallStatic<T>(string methodName, params object[] args) => Call<T>(methodName, args);
         public T GetStatic<T>(string fieldName) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(fieldName) : default;
         public void Dispose() { }
     }

@@ -22,8 +22,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public string[] GetAllAssetNames() => Directory.GetFiles(folder).Select(f => Path.GetFileName(f).ToLowerInvariant()).ToArray();
-        public bool Contains(string name) => Find(name) != null;
         string Find(string name)
         {
             name = Path.GetFileName(name).ToLowerInvariant();
@@ -39,7 +37,6 @@ namespace UnityEngine
                 return new AssetBundleManifest(File.ReadAllLines(file)) { name = "AssetBundleManifest" };
             return Resources.Make(file, type);
         }
-        public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); destroyed = true; }
     }
 
     public class AssetBundleManifest : Object
@@ -75,11 +72,8 @@ namespace UnityEngine
         }
         public string url { get; }
         public string error { get; }
-        public bool isDone => true;
-        public float progress => 1f;
         public override bool keepWaiting => false;
         public AssetBundle assetBundle => error == null ? AssetBundle.LoadFromFile(path) : null;
-        public string text => error == null && File.Exists(path) ? File.ReadAllText(path) : "";
         public void Dispose() { }
     }
 }

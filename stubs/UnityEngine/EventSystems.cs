@@ -32,27 +32,18 @@ namespace UnityEngine.EventSystems
         readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
         public bool used { get; private set; }
-        public void Use() { used = true; }
         public void Reset() { used = false; }
-        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
-        public GameObject selectedObject
-        {
-            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
         public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
-        public void Clear() { this = default; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -154,7 +145,6 @@ namespace UnityEngine.EventSystems
         public int pixelDragThreshold = 10;
         GameObject m_CurrentSelected;
 
-        public GameObject currentSelectedGameObject => m_CurrentSelected;
         public BaseInputModule currentInputModule
         {
             get
@@ -164,15 +154,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public void SetSelectedGameObject(GameObject selected) { m_CurrentSelected = selected; }
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { m_CurrentSelected = selected; }
-
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            var m = currentInputModule;
-            return m != null ? m.IsPointerOverGameObject(pointerId) : HostPointer.IsOver;
-        }
 
         protected override void OnEnable() { base.OnEnable(); if (!s_Systems.Contains(this)) s_Systems.Add(this); }
         protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
@@ -203,8 +185,6 @@ namespace UnityEngine.EventSystems
 
     public abstract class PointerInputModule : BaseInputModule
     {
-        public const int kMouseLeftId = -1;
-
         readonly Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
 
         protected bool GetPointerData(int id, out PointerEventData data, bool create)
@@ -214,8 +194,6 @@ namespace UnityEngine.EventSystems
             m_PointerData.Add(id, data);
             return true;
         }
-
-        protected void RemovePointerData(PointerEventData data) { m_PointerData.Remove(data.pointerId); }
 
         // The touch's pointer data; what is under it is the UI object the host's pointer is down on.
         protected PointerEventData GetTouchPointerEventData(Touch input, out bool pressed, out bool released)

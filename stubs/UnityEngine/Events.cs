@@ -49,8 +49,6 @@ namespace UnityEngine.Events
     {
         public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        public int GetPersistentEventCount() => m_PersistentCalls == null ? 0 : m_PersistentCalls.Count;
-
         protected void InvokePersistent()
         {
             if (m_PersistentCalls == null) return;
@@ -67,11 +65,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { m_Calls += call; }
 
-        public void RemoveListener(UnityAction call)
-        {
-            for (var next = m_Calls - call; !ReferenceEquals(next, m_Calls); next = m_Calls - call) m_Calls = next;
-        }
-
         public override void RemoveAllListeners() { m_Calls = null; }
 
         public void Invoke()
@@ -85,13 +78,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         [NonSerialized] UnityAction<T0> m_Calls;
-
-        public void AddListener(UnityAction<T0> call) { m_Calls += call; }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            for (var next = m_Calls - call; !ReferenceEquals(next, m_Calls); next = m_Calls - call) m_Calls = next;
-        }
 
         public override void RemoveAllListeners() { m_Calls = null; }
 

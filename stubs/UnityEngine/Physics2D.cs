@@ -10,15 +10,12 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-    public enum ForceMode2D { Force = 0, Impulse = 1 }
-    [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
+    public enum ForceMode2D { Force = 0 }
+    [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
 
     public class PhysicsMaterial2D : Object
     {
-        public float friction = 0.4f;
-        public float bounciness;
         public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
     }
 
     public class Rigidbody2D : Component
@@ -28,7 +25,7 @@ namespace UnityEngine
         RigidbodyType2D m_BodyType;
         bool m_Sleeping;
         public bool simulated = true;
-        public float gravityScale = 1f, drag, angularDrag = 0.05f;
+        public float gravityScale = 1f;
         public RigidbodyConstraints2D constraints;
         public PhysicsMaterial2D sharedMaterial;
 
@@ -55,21 +52,11 @@ namespace UnityEngine
             get => transform.position;
             set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); }
         }
-        public float rotation
-        {
-            get => transform.eulerAngles.z;
-            set { var e = transform.eulerAngles; transform.eulerAngles = new Vector3(e.x, e.y, value); }
-        }
         // The first collider's centre (the bounds' centre), or the body's position when it has none.
         public Vector2 worldCenterOfMass { get { var c = OwnCollider(); return c != null ? (Vector2)c.bounds.center : position; } }
 
-        public void MovePosition(Vector2 position) => this.position = position;
-        public void MoveRotation(float angle) => rotation = angle;
-        public void MoveRotation(Quaternion angle) => rotation = angle.eulerAngles.z;
         public void Sleep() { m_Sleeping = true; m_Velocity = Vector2.zero; m_AngularVelocity = 0f; }
         public void WakeUp() => m_Sleeping = false;
-        public bool IsSleeping() => m_Sleeping;
-        public bool IsAwake() => !m_Sleeping;
 
         bool Moves => m_BodyType == RigidbodyType2D.Dynamic && simulated;
         static float Scale(ForceMode2D mode) => mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f;
@@ -183,7 +170,6 @@ namespace UnityEngine
             get => m_Paths.Length;
             set { var p = new Vector2[Math.Max(value, 0)][]; for (int i = 0; i < p.Length; i++) p[i] = i < m_Paths.Length ? m_Paths[i] : new Vector2[0]; m_Paths = p; }
         }
-        public Vector2[] points { get => pathCount > 0 ? (Vector2[])m_Paths[0].Clone() : new Vector2[0]; set { if (pathCount == 0) pathCount = 1; SetPath(0, value); } }
         public Vector2[] GetPath(int index) => (Vector2[])m_Paths[index].Clone();
         public void SetPath(int index, Vector2[] points)
         {
@@ -220,7 +206,7 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 point, normal, relativeVelocity;
-        public float normalImpulse, tangentImpulse, separation;
+        public float normalImpulse;
         public Collider2D collider, otherCollider;
         public Rigidbody2D rigidbody, otherRigidbody;
         public bool enabled;
@@ -233,7 +219,6 @@ namespace UnityEngine
         public Collider2D collider, otherCollider;
         public Rigidbody2D rigidbody, otherRigidbody;
         public Vector2 relativeVelocity;
-        public bool enabled = true;
         public ContactPoint2D[] contacts = new ContactPoint2D[0];
 
         public Collision2D() { }
@@ -252,10 +237,6 @@ namespace UnityEngine
         }
 
         public Transform transform => rigidbody != null ? rigidbody.transform : collider?.transform;
-        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider?.gameObject;
-        public int contactCount => contacts.Length;
-        public ContactPoint2D GetContact(int index) => contacts[index];
-        public int GetContacts(ContactPoint2D[] results) { int n = Math.Min(results.Length, contacts.Length); Array.Copy(contacts, results, n); return n; }
     }
 
     public struct JointMotor2D { public float motorSpeed, maxMotorTorque; }
@@ -264,9 +245,6 @@ namespace UnityEngine
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
-        public bool enableCollision;
-        public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
-        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
     }
     public class AnchoredJoint2D : Joint2D
     {
@@ -276,7 +254,7 @@ namespace UnityEngine
     public class DistanceJoint2D : AnchoredJoint2D
     {
         public float distance = 1f;
-        public bool autoConfigureDistance = true, maxDistanceOnly;
+        public bool autoConfigureDistance = true;
     }
     public class HingeJoint2D : AnchoredJoint2D { }
     public class WheelJoint2D : AnchoredJoint2D
@@ -288,22 +266,19 @@ namespace UnityEngine
 
     public class Effector2D : Behaviour
     {
-        public bool useColliderMask = true;
-        public int colliderMask = -1;
     }
     public class AreaEffector2D : Effector2D
     {
-        public float forceAngle, forceMagnitude, forceVariation, drag, angularDrag;
-        public bool useGlobalAngle;
+        public float forceAngle, forceMagnitude;
     }
     public class SurfaceEffector2D : Effector2D
     {
-        public float speed, speedVariation, forceScale = 0.1f;
+        public float speed;
     }
 
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+        public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer;
         static readonly Vector2 DefaultGravity = new Vector2(0f, -9.81f);
         public static Vector2 gravity = DefaultGravity;
 

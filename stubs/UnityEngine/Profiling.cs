@@ -1,11 +1,8 @@
-// Stand-in for Unity's profiling markers (namespace Unity.Profiling): src only imports the namespace; the marker
-// measures nothing and records nothing.
+// Stand-in for Unity's profiling markers (namespace Unity.Profiling): src only imports the namespace, so the
+// marker type is here only to give the namespace a member; it has no members and measures nothing.
 namespace Unity.Profiling
 {
     public struct ProfilerMarker
     {
-        public ProfilerMarker(string name) { }
-        public void Begin() { }
-        public void End() { }
     }
 }

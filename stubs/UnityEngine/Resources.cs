@@ -74,7 +74,6 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         // As in the player, an asynchronous load is never done in the frame that asks for it: it
         // finishes during the next frame step, after the Update messages.
         public static ResourceRequest LoadAsync(string path, Type type)
@@ -86,7 +85,6 @@ namespace UnityEngine
             return request;
         }
         public static void UnloadAsset(Object assetToUnload) { foreach (var k in cache.Where(p => ReferenceEquals(p.Value, assetToUnload)).Select(p => p.Key).ToArray()) cache.Remove(k); }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
     }
 
     /// <summary>Builds a prefab asset from its JSON file (format in the README).</summary>

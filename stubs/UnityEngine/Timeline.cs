@@ -76,7 +76,6 @@ namespace UnityEngine.Playables
         PlayableNode N => IsValid() ? node : throw new InvalidOperationException("The playable is invalid.");
         public int GetInputCount() => N.inputs.Length;
         public Playable GetInput(int index) => N.inputs[index];
-        public float GetInputWeight(int index) => N.weights[index];
         public double GetTime() => N.time;
         public PlayableGraph GetGraph() => new PlayableGraph(N.graph);
 
@@ -124,14 +123,8 @@ namespace UnityEngine.Playables
         // Host side: a new graph whose exposed references resolve through the given table.
         public static PlayableGraph Create(IExposedPropertyTable resolver = null) => new PlayableGraph(new GraphData { resolver = resolver });
 
-        public bool IsValid() => data != null && !data.destroyed;
         public IExposedPropertyTable GetResolver() => Data.resolver;
-        public int GetRootPlayableCount() => Data.roots.Count;
         public Playable GetRootPlayable(int index) => new Playable(Data.roots[index]);
-        public double time => Data.time;
-        public bool IsPlaying() => data != null && !data.destroyed && UnityEngine.Timeline.TimelineHost.playing.Contains(data);
-        public void Destroy() { if (data == null) return; data.destroyed = true; UnityEngine.Timeline.TimelineHost.playing.Remove(data); }
-        public void Stop() { if (data != null) UnityEngine.Timeline.TimelineHost.playing.Remove(data); }
 
         // Advances the graph's time by deltaTime and processes one frame (OnGraphStart first, once).
         public void Evaluate(float deltaTime = 0f)

@@ -20,20 +20,11 @@ namespace UnityEngine.U2D
             return atlas;
         }
 
-        public int spriteCount => m_Sprites.Count;
-
         // Like Unity: a new copy named "<name>(Clone)", or null when the atlas has no sprite of that name.
         public Sprite GetSprite(string name)
         {
             var s = m_Sprites.FirstOrDefault(x => x.name == name);
             return s != null ? s.Clone(name + "(Clone)") : null;
-        }
-
-        public int GetSprites(Sprite[] sprites)
-        {
-            int n = System.Math.Min(sprites.Length, m_Sprites.Count);
-            for (int i = 0; i < n; i++) sprites[i] = m_Sprites[i].Clone(m_Sprites[i].name + "(Clone)");
-            return n;
         }
     }
 }

@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1 }
 
     public class Canvas : Behaviour
     {
@@ -17,8 +17,6 @@ namespace UnityEngine
         public bool overrideSorting;
         public RenderMode renderMode;
         public Camera worldCamera;
-        public float planeDistance = 100f;
-        public string sortingLayerName = "Default";
 
         public bool isRootCanvas => ParentCanvas(transform.parent) == null;
 
@@ -71,7 +69,7 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800f, 600f);
         public float matchWidthOrHeight;
@@ -79,7 +77,7 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : UIBehaviour
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
+        public enum BlockingObjects { None = 0 }
         public bool ignoreReversedGraphics = true;
         public BlockingObjects blockingObjects = BlockingObjects.None;
     }
@@ -88,8 +86,7 @@ namespace UnityEngine.UI
     {
         protected Color m_Color = Color.white;
         protected Material m_Material;
-        public bool raycastTarget = true;
-        [NonSerialized] bool m_VerticesDirty, m_MaterialDirty, m_LayoutDirty;
+        [NonSerialized] bool m_VerticesDirty, m_MaterialDirty;
 
         public virtual Color color { get => m_Color; set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
         public virtual Material material { get => m_Material; set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); } }
@@ -105,27 +102,18 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool verticesDirty => m_VerticesDirty;
-        public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetVerticesDirty() { m_VerticesDirty = true; }
         public virtual void SetMaterialDirty() { m_MaterialDirty = true; }
-        public virtual void SetLayoutDirty() { m_LayoutDirty = true; }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        Sprite m_Sprite;
-        Type m_Type;
         float m_FillAmount = 1f;
 
-        public Sprite sprite { get => m_Sprite; set { m_Sprite = value; SetAllDirty(); } }
-        public Type type { get => m_Type; set { m_Type = value; SetVerticesDirty(); } }
         public float fillAmount { get => m_FillAmount; set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
     }
 
@@ -138,7 +126,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         protected string m_Text = "";
-        public int fontSize = 14;
 
         public virtual string text { get => m_Text; set { m_Text = value ?? ""; SetVerticesDirty(); } }
     }
@@ -191,10 +178,8 @@ namespace UnityEngine.UI
 
         public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal = true;
         public bool vertical = true;
         ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-        public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public Vector2 normalizedPosition
         {
@@ -245,7 +230,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
+        public enum Constraint { Flexible = 0, FixedRowCount = 2 }
         public Vector2 cellSize = new Vector2(100f, 100f);
         public Vector2 spacing = Vector2.zero;
         public Constraint constraint;
@@ -273,7 +258,6 @@ namespace UnityEngine.UI
         readonly List<int> m_Indices = new List<int>();
 
         public int currentVertCount => m_Verts.Count;
-        public int currentIndexCount => m_Indices.Count;
 
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
         public void Dispose() { Clear(); }
@@ -281,7 +265,6 @@ namespace UnityEngine.UI
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
         public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
 
-        public void AddVert(UIVertex v) { m_Verts.Add(v); }
         public void AddVert(Vector3 position, Color32 color, Vector4 uv0)
         {
             var v = UIVertex.simpleVert;
