@@ -146,9 +146,9 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go:
+                    DestroyTree(go);
                     go.transform.parentValue?.children.Remove(go.transform);
                     go.transform.parentValue = null;
-                    DestroyTree(go);
                     break;
                 case Transform _:
                     Debug.LogError("Can't destroy Transform component. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
@@ -166,18 +166,8 @@ namespace UnityEngine
         static void DestroyTree(GameObject go)
         {
             if (go.destroyed) return;
-            bool active = go.activeInHierarchy;
             foreach (var child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
-            foreach (var c in go.components.ToArray())
-            {
-                if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed)
-                {
-                    if (active && mb.enabled) mb.Call("OnDisable");
-                    mb.Call("OnDestroy");
-                    mb.StopAllCoroutines();
-                }
-                c.destroyed = true;
-            }
+            foreach (var c in go.components.ToArray()) DestroyComponent(c);
             go.destroyed = true;
             objects.Remove(go);
         }
