@@ -119,7 +119,6 @@ namespace UnityEngine
             }
             Updated?.Invoke();
             foreach (var mb in Running()) if (mb.started && mb.isActiveAndEnabled) mb.Call("LateUpdate");
-            Input.EndFrame();
             EndOfFrame();
         }
 
@@ -319,7 +318,6 @@ namespace UnityEngine
             down.Clear(); down.UnionWith(pressed); pressed.Clear();
             mouseDown = mouseWanted && !mouseHeld; mouseUp = !mouseWanted && mouseHeld; mouseHeld = mouseWanted;
         }
-        internal static void EndFrame() { }
     }
 
     public static class PlayerPrefs
