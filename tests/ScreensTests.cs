@@ -120,6 +120,15 @@ public class ScreensTests : GameTest
         Assert.Empty(Host.exceptions);
     }
 
+    // The picker is preloaded hidden and switched on by Start: UIGray's OnEnable grays a locked icon then.
+    [Fact]
+    public void ThePickerShownFromTheTitleGraysItsLockedIconOnly()
+    {
+        ToPicker();
+        Assert.Equal("Game/UI/UIGray", Icon(2).GetComponent<Image>().material?.shader.name);
+        Assert.Null(Icon(1).GetComponent<Image>().material);
+    }
+
     // Job 4
     [Fact]
     public void UnlockedIconOpensThePopupWithAnItemPerDifficultyThatHasTheLevelAndTheMaskClosesIt()

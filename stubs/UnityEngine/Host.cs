@@ -59,11 +59,12 @@ namespace UnityEngine
                 if (!go.destroyed && go.activeInHierarchy) WakeObject(go);
         }
 
-        internal static void WakeObject(GameObject go)
+        /// <summary>Awake (once) and OnEnable; switched back on, an awake behaviour gets OnEnable again.</summary>
+        internal static void WakeObject(GameObject go, bool again = false)
         {
             foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
             {
-                if (mb.awoken || mb.destroyed || !go.activeInHierarchy) continue;
+                if (mb.awoken && !again || mb.destroyed || !go.activeInHierarchy) continue;
                 mb.Wake();
                 if (mb.enabled && !mb.destroyed && go.activeInHierarchy) mb.Call("OnEnable");
             }
@@ -72,7 +73,7 @@ namespace UnityEngine
         internal static void ActivationChanged(GameObject go, bool active)
         {
             if (go.destroyed) return;
-            if (active) WakeObject(go);
+            if (active) WakeObject(go, true);
             else
                 foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
                 {
