@@ -492,6 +492,7 @@ public class FrameworkTests : GameTest
         Write(Res("UIPrefabs/Atlas/GameMainWindowAtlas.spriteatlas"), "Star\nLock\n");
         Assert.Equal("Star(Clone)", UIHelper.GetSprite("Star").name);
         Assert.Null(UIHelper.GetSprite("Nope"));
+        Assert.All(new[] { UIHelper.AtlasType.Maps, UIHelper.AtlasType.MansChoosed, UIHelper.AtlasType.MansNormal }, atlas => Assert.Null(UIHelper.GetSprite("Star", atlas)));
         Assert.Equal((12.5f, 0f, 0f), (UIHelper.GetFloat("12.5kg"), UIHelper.GetFloat("."), UIHelper.GetFloat(null)));
     }
 

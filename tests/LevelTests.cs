@@ -117,15 +117,21 @@ public class LevelTests : GameTest
         Play(1, GameDifficulty.Easy);
         Host.Seconds(1.5f);
         var at = Ball.transform.position;
+        var sound = Game.SoundManager.Instance.GetComponent<AudioSource>();
+        foreach (var clip in new[] { "拖拽", "发射", "球发射1", "球发射2" })
+            Resources.Load<AudioClip>("Sounds/" + clip).length = 0.005f; // heard in the frame that plays it
 
         Host.SetTouches(new Touch(0, aimFrom, TouchPhase.Began)); Host.Step();
         Assert.Equal(0.1f, Time.timeScale);
+        Assert.True(sound.isPlaying);
         Host.SetTouches(new Touch(0, aimTo, TouchPhase.Moved)); Host.Step();
+        Assert.False(sound.isPlaying);
         Assert.Equal(20, Ball.lr.positionCount);
         Assert.Equal(at, Ball.lr.GetPosition(0));
         Assert.True(Ball.lr.GetPosition(1).x > at.x && Ball.lr.GetPosition(1).y > at.y);
 
         Host.SetTouches(new Touch(0, aimTo, TouchPhase.Ended)); Host.Step();
+        Assert.True(sound.isPlaying);
         Host.SetTouches(); Host.Step();
         Assert.Equal(1f, Time.timeScale);
         // A drag of (-200, -150) px: speed 250 x 0.01 along (0.8, 0.6).
