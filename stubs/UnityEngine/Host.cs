@@ -212,10 +212,13 @@ namespace UnityEngine
         /// <summary>Moves the mouse and sets its left button.</summary>
         public static void SetMouse(Vector3 position, bool leftButtonDown) { Input.mousePosition = position; Input.mouseWanted = leftButtonDown; }
 
+        /// <summary>The player quits: every object is destroyed, its OnDisable and OnDestroy run.</summary>
+        public static void Quit() { foreach (var go in Live().Where(g => g.transform.parent == null)) DestroyNow(go); }
+
         /// <summary>Destroys every object, clears pending work and resets time, for a fresh start.</summary>
         public static void Reset()
         {
-            foreach (var go in Live().Where(g => g.transform.parent == null)) DestroyNow(go);
+            Quit();
             objects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
