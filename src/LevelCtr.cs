@@ -114,7 +114,8 @@ public class LevelCtr : MonoBehaviour
 
     /// <summary>
     /// Stops any pending finish coroutine so a retry cannot raise onLevelFinish for the abandoned
-    /// attempt. It keeps the camera where it is and skips the intro sweep.
+    /// attempt, and saves the attempt's progress before it is cleared. It keeps the camera where
+    /// it is and skips the intro sweep.
     /// </summary>
     private void ReSetScene()
     {
@@ -123,6 +124,7 @@ public class LevelCtr : MonoBehaviour
             StopCoroutine(delayFinishLevel);
         }
 
+        RefreshLevelsRecord();
         SceneReset(false);
     }
 
@@ -131,9 +133,10 @@ public class LevelCtr : MonoBehaviour
     {
         #region 判断游戏是否失败
 
-        // A fail is declared only once no shots remain and every ball has come to rest. While any
-        // ball still moves the frame returns early, so a last shot can still push cubes.
-        if (GetRemainSteps() <= 0 && !levelFailed)
+        // A fail is declared only once no shots remain, the level has not already finished and every
+        // ball has come to rest. While any ball still moves the frame returns early, so a last shot
+        // can still push cubes.
+        if (GetRemainSteps() <= 0 && !levelFailed && !levelFinish)
         {
             foreach (BallCtr ball in allBalls)
             {
@@ -188,8 +191,8 @@ public class LevelCtr : MonoBehaviour
     }
 
     /// <summary>
-    /// Progress is saved when the scene is torn down, covering retries, next level and leaving the
-    /// level.
+    /// Progress is saved when the scene is torn down, covering next level and leaving the level
+    /// (a retry saves it in ReSetScene).
     /// </summary>
     private void OnDestroy()
     {

@@ -39,11 +39,9 @@ public class LevelSystem : BaseSystem
     {
         m_curMode = GameDifficulty.Easy;
         TotalLevels = LevelScoreMgr.Instance.GetTotalLevelCounts(m_curMode);
-        // This runs while allLevelIDs is still null, so the starting level ID comes from the null
-        // fallback of 1.
-        m_curlevel = GetLevelIDByIndex(m_curlevelIndex);
         TotalModeCount = Enum.GetNames(typeof(GameDifficulty)).Length;
         allLevelIDs = LevelScoreMgr.Instance.GetLevelIDs(m_curMode).OrderBy(i => i).ToList();//按升序排序
+        m_curlevel = GetLevelIDByIndex(m_curlevelIndex);
         sortLevelDict.Add(GameDifficulty.Easy, LevelScoreMgr.Instance.GetLevelIDs(GameDifficulty.Easy).OrderBy(i => i).ToList());
         sortLevelDict.Add(GameDifficulty.Normal, LevelScoreMgr.Instance.GetLevelIDs(GameDifficulty.Normal).OrderBy(i => i).ToList());
         sortLevelDict.Add(GameDifficulty.Hard, LevelScoreMgr.Instance.GetLevelIDs(GameDifficulty.Hard).OrderBy(i => i).ToList());
@@ -94,9 +92,7 @@ public class LevelSystem : BaseSystem
         // nextIndex is 1-based, so a list of Count 5 allows indexes 1 to 5.
         if (sortLevelDict[nextMode].Count >= nextIndex)
         {
-            // TotalLevels and allLevelIDs are not refreshed here. They still describe the mode the
-            // system was built with or last switched to through ChangeMode.
-            m_curMode = nextMode;  //更新至下一难度
+            ChangeMode(nextMode);  //更新至下一难度
             m_curlevelIndex = nextIndex;
             return true;
         }
@@ -139,9 +135,7 @@ public class LevelSystem : BaseSystem
     /// <summary> 设置当前模式 </summary>
     public void SetDifficulty(GameDifficulty _difficulty)
     {
-        // Only the mode changes. TotalLevels and allLevelIDs keep their old values, unlike in
-        // ChangeMode.
-        m_curMode = _difficulty;
+        ChangeMode(_difficulty);
     }
 
     /// <summary> 改变模式 </summary>

@@ -199,6 +199,20 @@ public class LevelTests : GameTest
         Assert.All(new[] { "star1", "star2", "star3" }, s => Assert.False(Result("Stars/" + s).activeSelf));
     }
 
+    [Fact]
+    public void ALastShotThatPushesTheLastCubeFinishesTheLevelOnce()
+    {
+        Play(1, GameDifficulty.Easy);
+        Host.Seconds(1.5f);
+        int finishes = 0;
+        Game.Singleton<GameResponse>.Instance.onLevelFinish += _ => finishes++;
+        for (int i = 0; i < 3; i++) Drag(aimFrom, aimTo);
+        PushAll();
+        Host.Seconds(4f);
+        Assert.Equal(1, finishes);
+        Assert.True(Level.scoreInfo.isPass);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -212,6 +226,8 @@ public class LevelTests : GameTest
         else { IntoRing(Cubes[0]); Host.Seconds(2f); Host.Tap(Hud("Up/Retry")); }
         Host.Step();
 
+        var one = JsonMapper.ToObject<Dictionary<string, LevelInfo>>(PlayerPrefs.GetString("PlayerScoreRecord"))["1"];
+        Assert.Equal((fromResult ? 30 : 10, true), (one.score, one.isPassed));
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal((3, 3, 0, false), (Level.GetRemainCubeCounts(), Level.GetRemainSteps(), Level.scoreInfo.score, Level.scoreInfo.isPass));
         Assert.All(Cubes, c => Assert.True(c.gameObject.activeSelf));
@@ -305,9 +321,9 @@ public class LevelTests : GameTest
         var levels = AppSystem.GetSystem<LevelSystem>();
         levels.SetDifficulty(mode);
         levels.StartLevel(index);
-        var started = new List<int> { LevelCtr.preLoadLevelID };
-        while (levels.NextLevel()) started.Add(LevelCtr.preLoadLevelID);
-        Assert.Equal(order, started);
+        var started = new List<(int, int)> { (LevelCtr.preLoadLevelID, levels.GetCurrentLevel()) };
+        while (levels.NextLevel()) started.Add((LevelCtr.preLoadLevelID, levels.GetCurrentLevel()));
+        Assert.Equal(order.Select(id => (id, id)), started);
     }
 
     [Fact]
