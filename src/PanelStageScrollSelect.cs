@@ -129,6 +129,7 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
         GridLayoutGroup component = rectTransform.GetComponent<GridLayoutGroup>();
         cellWidth = component.cellSize.x;
         cellSpace = component.spacing.x;
+        MoveToPage(currentPage);
     }
 
     /// <summary>
@@ -328,9 +329,10 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
 
     private void LocateCurrentPage(int levelIndex)
     {
-        if (m_levelSystem.IsLevelValid(levelIndex))
+        if (!m_levelSystem.IsLevelValid(levelIndex))
             currentPage = 1;
-        currentPage = levelIndex / 6 + 1;
+        else
+            currentPage = (levelIndex - 1) / 6 + 1;
     }
 
     private void SwitchPage(bool goLeft)

@@ -267,4 +267,29 @@ public class ScreensTests : GameTest
         }
         Assert.Empty(Host.exceptions);
     }
+
+    [Theory]
+    [InlineData(6, 1)]
+    [InlineData(7, 2)]
+    public void BackFromALevelThePickerOpensAtThatLevelsPage(int index, int page)
+    {
+        var levels = Path.Combine(temp, "Assets", "Resources", "Levels");
+        File.Copy(Path.Combine(levels, "Level1.txt"), Path.Combine(levels, "Level" + index + ".txt"));
+        Boot(Config(14, 1, 1), index);
+        var content = (RectTransform)In<PanelStageScrollSelect>("Scroll View/Viewport/Content").transform;
+        content.sizeDelta = new Vector2(1080 * 3, content.sizeDelta.y);
+        Host.Tap(In<PanelGameStart>("StartButton"));
+        Host.Seconds(1.1f);
+        Host.Tap(Icon(index).gameObject);
+        Host.Seconds(0.6f);
+        Host.Tap(Item(GameDifficulty.Easy).gameObject);
+        Host.Seconds(1f);
+        Host.Tap(In<PanelGamePlay>("Up/BackToHome"));
+        Host.Seconds(1f);
+
+        Assert.True(Shown<PanelStageScrollSelect>());
+        Assert.Equal((page - 1) / 2f, In<PanelStageScrollSelect>("Scroll View").GetComponent<ScrollRect>().horizontalNormalizedPosition, 3);
+        Assert.Equal((page > 1, true), (In<PanelStageScrollSelect>("leftButton").activeSelf, In<PanelStageScrollSelect>("rightButton").activeSelf));
+        Assert.Empty(Host.exceptions);
+    }
 }

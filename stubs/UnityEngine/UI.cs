@@ -218,7 +218,7 @@ namespace UnityEngine.UI
         {
             if (!Measure(axis, out float min, out float hidden)) return;
             float delta = -value * hidden - min;
-            if (Mathf.Abs(delta) < 0.01f) return;
+            if (!(Mathf.Abs(delta) > 0.01f)) return; // as Unity: a NaN position moves nothing
             var p = content.anchoredPosition;
             p[axis] += delta;
             content.anchoredPosition = p;
