@@ -46,9 +46,6 @@ public struct Vec3
     public static List<Vec3> FromArray(IEnumerable<Vector3> v3)
     {
         var itor = v3.GetEnumerator();
-        // Reset is called before reading; some enumerators, such as iterator blocks, throw
-        // NotSupportedException from Reset.
-        itor.Reset();
         var vec3 = new List<Vec3>();
         while (itor.MoveNext())
         {
@@ -60,7 +57,6 @@ public struct Vec3
     public static List<Vector3> ToVector3Array(IEnumerable<Vec3> v3)
     {
         var itor = v3.GetEnumerator();
-        itor.Reset();
         var vec3 = new List<Vector3>();
         while (itor.MoveNext())
         {
@@ -122,7 +118,6 @@ public struct Vec2
     public static List<Vec2> FromArray(IEnumerable<Vector2> v2)
     {
         var itor = v2.GetEnumerator();
-        itor.Reset();
         var vec2 = new List<Vec2>();
         while (itor.MoveNext())
         {
@@ -137,7 +132,6 @@ public struct Vec2
     public static List<Vec2> FromArray(IEnumerable<Vector3> v3)
     {
         var itor = v3.GetEnumerator();
-        itor.Reset();
         var vec2 = new List<Vec2>();
         while (itor.MoveNext())
         {
@@ -149,7 +143,6 @@ public struct Vec2
     public static List<Vector2> ToVector2Array(IEnumerable<Vec2> v2)
     {
         var itor = v2.GetEnumerator();
-        itor.Reset();
         var vec2 = new List<Vector2>();
         while (itor.MoveNext())
         {
@@ -161,7 +154,6 @@ public struct Vec2
     public static List<Vector3> ToVector3Array(IEnumerable<Vec2> v2)
     {
         var itor = v2.GetEnumerator();
-        itor.Reset();
         var vec2 = new List<Vector3>();
         while (itor.MoveNext())
         {

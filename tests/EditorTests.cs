@@ -185,6 +185,7 @@ public class EditorTests : GameTest, IDisposable
     {
         Assert.Equal(kept, new Vec2(value, value).x);
         Assert.Equal(kept, new Vec2(new Vector2(kept, 0)).x);
+        Assert.Equal(kept, Vec2.FromArray(new[] { value }.Select(v => new Vector2(v, 0)))[0].x);
     }
 
     [Theory]
