@@ -232,11 +232,12 @@ public class PanelStageSelect : BaseWindow, IWindowAnimation
 	/// </summary>
 	/// <param name="levelIndex"></param>
 	private void LocateCurrentPage (int levelIndex) {
-		if (m_levelSystem.IsLevelValid (levelIndex)) {
+		if (!m_levelSystem.IsLevelValid (levelIndex)) {
 			currentPage = 1;
+		} else {
+			// One-based index. Level index 7 gives 6 / 6 + 1 = page 2.
+			currentPage = (levelIndex - 1) / maxNumberInPage + 1;
 		}
-		// Zero-based index. Level index 7 gives 7 / 6 + 1 = page 2.
-		currentPage = levelIndex / maxNumberInPage + 1;
 	}
 	/// <summary>
 	/// 切页
