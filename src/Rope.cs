@@ -29,15 +29,12 @@ public class Rope : MonoBehaviour
         // The length is measured to the first grandchild of the last node, which is the object
         // that hangs from the rope.
         Vector3 totalDis = transform.position - transform.GetChild(transform.childCount - 1).GetChild(0).position;
-        // Every joint gets the whole rope length, not the spacing between nodes.
-        dis = totalDis.magnitude;
+        dis = totalDis.magnitude / (transform.childCount - 1);
         Vector3 disBw = totalDis / (transform.childCount - 1);
         //时调整每个组成绳子的间距，使得绳子竖着
         for (int i = 0; i < transform.childCount; i++)
         {
-            // The world-space offset is assigned to localPosition, so it only matches world space
-            // while the rope root has an identity transform.
-            transform.GetChild(i).localPosition = transform.position - disBw * i;
+            transform.GetChild(i).position = transform.position - disBw * i;
         }
         //调整连接人偶的绳子的长度
         var distances = GetComponentsInChildren<DistanceJoint2D>();
@@ -56,7 +53,7 @@ public class Rope : MonoBehaviour
     {
         Vector3 totalDis = transform.position - transform.GetChild(transform.childCount - 1).GetChild(0).position;
         Vector3 disBw = totalDis / (transform.childCount - 1);
-        // Unlike AdjustRope, each joint here gets the spacing between nodes.
+        // As in AdjustRope, each joint gets the spacing between nodes.
         dis = disBw.magnitude;
         for (int i = 0; i < transform.childCount; i++)
         {

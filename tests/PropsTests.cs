@@ -347,6 +347,16 @@ public class PropsTests : GameTest
     }
 
     [Fact]
+    public void RopeAwayFromTheOriginKeepsItsNodesAndSpacingWhenAdjusted()
+    {
+        Load(10002);
+        var rope = Item<Rope>(8);
+        rope.AdjustRope();
+        for (int i = 0; i < 5; i++) Near(new Vector3(7 + 0.25f * i, 5 - i, 0), rope.transform.GetChild(i).position);
+        Assert.All(rope.GetComponentsInChildren<DistanceJoint2D>()[..^1], j => Assert.Equal(new Vector2(0.25f, 1).magnitude, j.distance, 4));
+    }
+
+    [Fact]
     public void TrampolineBendsUnderWhatItsAreaFindsAndSpringsBack()
     {
         Load(2);
