@@ -124,7 +124,7 @@ public class TranpolineCtr : MonoBehaviour
         if (!hasInit) return;
 
         //射线碰撞到的碰撞器的数量
-        int l = Physics2D.OverlapAreaNonAlloc(head.localPosition, tailDown, hit2Ds, layer);
+        int l = Physics2D.OverlapAreaNonAlloc(head.position, transform.TransformPoint(tailDown), hit2Ds, layer);
 
         //将碰撞点设为中间要被插值的控制点
         _HitToSetPoints(hit2Ds, l);
@@ -281,9 +281,9 @@ public class TranpolineCtr : MonoBehaviour
                         divide = 0.2f;
                     }
 
-                    tempControlPoints[1] = tempControlPoints[0] + transform.InverseTransformPoint(Vector3.right) * (divide);
+                    tempControlPoints[1] = tempControlPoints[0] + Vector3.right * (divide);
 
-                    tempControlPoints[2] = tempControlPoints[3] + transform.InverseTransformPoint(Vector3.left) * (divide);
+                    tempControlPoints[2] = tempControlPoints[3] + Vector3.left * (divide);
 
                     if (i == 0)
                     {

@@ -6,6 +6,7 @@
 // the rope; the two trampolines (Prefabs/Tranpoline, Prefabs/PhysicTranpoline) have no level item type, so a test
 // spawns them into the loaded level.
 using System;
+using System.Linq;
 using Game;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,8 @@ public class PropsTests : GameTest
 
     static readonly string[] states = { "Cube_Normal", "Cube_Shoot", "Cube_Hit", "Cube_InRing", "Fan", "Fan_Sleeping" };
     static string State(Animator an) => Array.Find(states, an.GetCurrentAnimatorStateInfo(0).IsName);
+
+    static float[] Heights(TranpolineCtr t) { var y = new float[t.lr.positionCount]; for (int i = 0; i < y.Length; i++) y[i] = t.lr.GetPosition(i).y; return y; }
 
     static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) => Assert.True((expected - actual).magnitude < tolerance, $"expected {expected}, got {actual}");
 
@@ -503,5 +506,17 @@ public class PropsTests : GameTest
         float lowest = 0;
         for (int i = 0; i < tramp.lr.positionCount; i++) lowest = Mathf.Min(lowest, tramp.lr.GetPosition(i).y);
         Assert.Equal(bends, lowest < -0.5f);
+    }
+
+    [Fact]
+    public void TrampolineAwayFromTheOriginBendsUnderWhatIsOnIt()
+    {
+        Load(2);
+        var tramp = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Tranpoline"), items).GetComponent<TranpolineCtr>();
+        tramp.transform.position = new Vector3(5, 3, 0);
+        var crate = new GameObject("Crate", typeof(BoxCollider2D)) { layer = LayerMask.NameToLayer("Character_Box") };
+        crate.transform.position = new Vector3(5, 2.5f, 0);
+        Host.Frames(2);
+        Assert.InRange(Heights(tramp).Min(), -1.1f, -0.9f);
     }
 }
