@@ -80,8 +80,6 @@ public class TranpolineCtr : MonoBehaviour
     /// </summary>
     void Init()
     {
-        Points.SetTarPos(head.localPosition);
-
         head0 = head.localPosition + new Vector3(-0.2f, 0f, 0f);
 
         tail1 = tail.localPosition + new Vector3(0.2f, 0f, 0f);
@@ -111,6 +109,7 @@ public class TranpolineCtr : MonoBehaviour
         {
             Points p = new Points();
             ps[i] = p;
+            p.SetTarPos(head.localPosition);
             p.currentPos = new Vector3(x0 + i * pointsDis, head.localPosition.y, z);
         }
 
@@ -416,13 +415,13 @@ public class TranpolineCtr : MonoBehaviour
         public Vector3 currentPos;
 
         //目标坐标
-        static Vector3 tarPos;
+        Vector3 tarPos;
 
         /// <summary>
         /// 设目标坐标
         /// </summary>
         /// <param name="t"></param>
-        public static void SetTarPos(Vector3 t)
+        public void SetTarPos(Vector3 t)
         {
             tarPos = t;
         }

@@ -519,4 +519,18 @@ public class PropsTests : GameTest
         Host.Frames(2);
         Assert.InRange(Heights(tramp).Min(), -1.1f, -0.9f);
     }
+
+    [Fact]
+    public void TwoTrampolinesSpringBackEachToItsOwnHeight()
+    {
+        Load(2);
+        var prefab = Resources.Load<GameObject>("Prefabs/Tranpoline");
+        var low = UnityEngine.Object.Instantiate(prefab, items).GetComponent<TranpolineCtr>();
+        var high = UnityEngine.Object.Instantiate(prefab, items).GetComponent<TranpolineCtr>();
+        high.head.localPosition = new Vector3(-3, 1, 0);
+        high.tail.localPosition = new Vector3(3, 1, 0);
+        Host.Frames(300);
+        Assert.All(Heights(low), y => Assert.Equal(0, y, 2));
+        Assert.All(Heights(high), y => Assert.Equal(1, y, 2));
+    }
 }
