@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// While the mouse is held, draws a line with a matching edge collider. The first segment sets the
-/// effector's direction.
+/// While the mouse is held, draws a line with a matching edge collider. The first point that lies
+/// left or right of the stroke's start sets the effector's direction.
 /// </summary>
 public class TestDemoDraw : MonoBehaviour
 {
@@ -87,10 +87,10 @@ public class TestDemoDraw : MonoBehaviour
         // The full point array is copied every frame, so the cost grows with stroke length.
         edgeCollider.points = colliderPoints.ToArray();
         //确定面向 xy
-        if (!setDir && drawPoints.Count > 1)
+        if (!setDir && drawPoints[0].x != p.x)
         {
             setDir = true;
-            if (drawPoints[0].x > drawPoints[1].x)
+            if (drawPoints[0].x > p.x)
             {
                 surface.speed = -1 * Mathf.Abs(surface.speed);
             }
