@@ -163,7 +163,7 @@ public class TranpolineCtr : MonoBehaviour
         controlPoints = pointsXY;
 
         //按照X从小到大排序
-        controlPoints.Sort((x1, x2) => (int)Mathf.Sign((x1.x - x2.x)));
+        controlPoints.Sort((x1, x2) => x1.x.CompareTo(x2.x));
 
         //没有控制点
         if (controlPoints.Count < 2)
@@ -214,7 +214,7 @@ public class TranpolineCtr : MonoBehaviour
                 if (controlPoints[i].x - controlPoints[i - 1].x < 1f)
                 {
                     controlPoints.RemoveAt(i);
-                    i = 1;
+                    i = 0;
                 }
             }
         }
