@@ -41,6 +41,12 @@ public class PlayerCtr : MonoBehaviour
         UIResponse.BeginActionComplete += OnCanPlayGame;
     }
 
+    private void OnDestroy()
+    {
+        Game.Singleton<GameResponse>.Instance.onLevelReSet -= OnResetScene;
+        UIResponse.BeginActionComplete -= OnCanPlayGame;
+    }
+
 
     void OnResetScene()
     {
