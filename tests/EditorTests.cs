@@ -243,6 +243,9 @@ public class EditorTests : GameTest, IDisposable
         Stroke(540, 810);
         Assert.Equal(2, draw.edgeCollider.points.Length);
         Assert.Equal(3, draw.surface.speed);
+        Host.SetMouse(new Vector3(810, 960, 0), true); Host.Step(); // the mouse rests before it moves left
+        Stroke(810, 540);
+        Assert.Equal(-3, draw.surface.speed);
         Assert.Empty(Host.exceptions);
     }
 

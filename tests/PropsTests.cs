@@ -533,22 +533,4 @@ public class PropsTests : GameTest
         Assert.All(Heights(low), y => Assert.Equal(0, y, 2));
         Assert.All(Heights(high), y => Assert.Equal(1, y, 2));
     }
-
-    [Fact]
-    public void DrawnStrokeGoingLeftTurnsTheSurfaceLeftThoughTheMouseRestsAtFirst()
-    {
-        var draw = new GameObject("Draw", typeof(LineRenderer), typeof(EdgeCollider2D), typeof(SurfaceEffector2D)).AddComponent<TestDemoDraw>();
-        draw.lr = draw.GetComponent<LineRenderer>();
-        draw.edgeCollider = draw.GetComponent<EdgeCollider2D>();
-        draw.surface = draw.GetComponent<SurfaceEffector2D>();
-        draw.surface.speed = 2;
-        draw.cam = new GameObject("Cam", typeof(Camera)).GetComponent<Camera>();
-        Host.SetMouse(new Vector3(500, 500, 0), true);
-        Host.Frames(2);
-        Host.SetMouse(new Vector3(300, 500, 0), true);
-        Host.Step();
-        Host.SetMouse(new Vector3(300, 500, 0), false);
-        Host.Step();
-        Assert.Equal(-2, draw.surface.speed);
-    }
 }
