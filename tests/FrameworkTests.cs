@@ -164,6 +164,16 @@ public class FrameworkTests : GameTest
     }
 
     [Fact]
+    public void ABackgroundLoadFinishesThoughALoadOfTheSamePathCameFirst()
+    {
+        TextAsset got = null;
+        ResourceManager.Instance.LoadAsync<TextAsset>("StreamFile/Word", a => got = a);
+        Assert.NotNull(ResourceManager.Instance.Load<TextAsset>("StreamFile/Word"));
+        Host.Frames(2);
+        Assert.NotNull(got);
+    }
+
+    [Fact]
     public void LoadMultiAsyncReportsEachAssetThenTheWholeOnALaterFrame()
     {
         var seen = new Dictionary<string, UnityEngine.Object>();

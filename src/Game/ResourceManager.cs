@@ -446,8 +446,9 @@ namespace Game
                     T asset = obj as T;
                     if (asset != null)
                     {
-                        // Only non-null results are cached; a failed load can be retried later.
-                        m_AssetsDic.Add(path, asset);
+                        // Only non-null results are cached; a failed load can be retried later. A
+                        // synchronous Load of the path meanwhile may have cached it already.
+                        m_AssetsDic[path] = asset;
                     }
                     // The entry is removed before onFinish, so a new request from inside onFinish
                     // starts a new load or hits the cache.
