@@ -174,6 +174,16 @@ public class FrameworkTests : GameTest
     }
 
     [Fact]
+    public void LoadAsyncGivesTheRequestedTypeOfAnAsset()
+    {
+        Write(Res("Test/Icon.png"), "");
+        Sprite got = null;
+        ResourceManager.Instance.LoadAsync<Sprite>("Test/Icon", s => got = s);
+        Host.Frames(2);
+        Assert.NotNull(got);
+    }
+
+    [Fact]
     public void LoadMultiAsyncReportsEachAssetThenTheWholeOnALaterFrame()
     {
         var seen = new Dictionary<string, UnityEngine.Object>();

@@ -27,15 +27,17 @@ namespace Game
         private class AssetLoadInfo
         {
             private string m_Path;
+            private Type m_Type;
             private UnityEngine.Object m_Asset;
             private float m_LoadProgress;
             private bool m_IsAbort;
             private Action<UnityEngine.Object> m_OnFinish;
             private Action<float> m_OnProgress;
 
-            public AssetLoadInfo(string path)
+            public AssetLoadInfo(string path, Type type)
             {
                 m_Path = path;
+                m_Type = type;
             }
 
             /// <summary>
@@ -85,7 +87,7 @@ namespace Game
                 }
 
                 //开始异步加载
-                ResourceRequest resRequest = Resources.LoadAsync(m_Path);
+                ResourceRequest resRequest = Resources.LoadAsync(m_Path, m_Type);
                 m_LoadProgress = 0f;
                 m_IsAbort = false;
 
@@ -437,7 +439,7 @@ namespace Game
                 return;
             }
 
-            info = new AssetLoadInfo(path);
+            info = new AssetLoadInfo(path, typeof(T));
             // The async path reads only Resources, never asset bundles, unlike the synchronous
             // Load.
             info.AddCallback(
