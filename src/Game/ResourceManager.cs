@@ -322,9 +322,9 @@ namespace Game
 
             if (m_AssetsDic.TryGetValue(path, out assetObj))
             {
-                // A cached entry can be a destroyed Unity object, which compares equal to null; it
-                // is dropped and reloaded.
-                if (assetObj != null)
+                // A cached entry can be a destroyed Unity object, which compares equal to null, or
+                // another type of asset at that path; it is dropped and reloaded.
+                if (assetObj is T && assetObj != null)
                 {
                     return assetObj as T;
                 }
@@ -394,7 +394,7 @@ namespace Game
 
             UnityEngine.Object assetObj;
             bool isContain = m_AssetsDic.TryGetValue(path, out assetObj);
-            if (isContain == true && assetObj != null)
+            if (isContain == true && assetObj is T && assetObj != null)
             {
                 T asset = assetObj as T;
 
@@ -412,7 +412,8 @@ namespace Game
                 }
                 return;
             }
-            // A destroyed cached object is evicted so it gets loaded again.
+            // A destroyed cached object is evicted so it gets loaded again; one of another type is
+            // replaced once T is loaded.
             if (isContain == true && assetObj == null)
             {
                 m_AssetsDic.Remove(path);
