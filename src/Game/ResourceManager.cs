@@ -505,7 +505,9 @@ namespace Game
         /// </summary>
         public void Clear()
         {
-            // Aborted loads never call back, so anyone waiting on them gets no result.
+            // Aborted loads never call back, so anyone waiting on them gets no result; the
+            // multi-asset loads waiting on them are stopped too.
+            StopAllCoroutines();
             if (m_LoadingAssetDic.Count > 0)//中断正在异步加载的任务，主要用于切换场景时
             {
                 foreach (KeyValuePair<string, AssetLoadInfo> item in m_LoadingAssetDic)
