@@ -239,7 +239,7 @@ public class CameraTests : GameTest
         var cam = bg.gameObject.AddComponent<Camera>();
         bg.gameObject.AddComponent<Game.UI.CameraSizeAdjust>();
         Host.Frames(1);
-        Assert.Equal(5f, cam.orthographicSize);
+        Assert.Equal(5.4f, cam.orthographicSize);
         Assert.Equal(0f, Game.UI.UIManager.Instance.Root.GetComponent<UnityEngine.UI.CanvasScaler>().matchWidthOrHeight);
         Assert.True(Host.exceptions.Count == 0, string.Join("\n", Host.exceptions));
     }
@@ -258,11 +258,11 @@ public class CameraTests : GameTest
         Assert.Equal(new[] { shown == 0, shown == 1, shown == 2, false }, Shown(bg));
     }
 
-    // Design 1920x1080 (aspect 0.5625): a screen as tall or taller fills the width (1080/100 = 10 whole units,
-    // halved); a wider one fills the height (1920/100 = 19 whole units, halved, times the screen's aspect).
+    // Design 1920x1080 (aspect 0.5625): a screen as tall or taller fills the width (1080/100 = 10.8 units,
+    // halved); a wider one fills the height (1920/100 = 19.2 units, halved, times the screen's aspect).
     [Theory]
-    [InlineData(1920, 1080, 5f, 0f)]
-    [InlineData(2400, 1080, 4.275f, 1f)]
+    [InlineData(1920, 1080, 5.4f, 0f)]
+    [InlineData(2400, 1080, 4.32f, 1f)]
     public void CameraSizeAdjustMatchesWidthOrHeightByAspect(int width, int height, float size, float match)
     {
         Host.Configure(width: width, height: height);

@@ -534,8 +534,8 @@ public class FrameworkTests : GameTest
     }
 
     [Theory]
-    [InlineData(1080, 1920, 0f, 5f)]
-    [InlineData(2400, 1080, 1f, 19 * 0.5f * 0.45f)]
+    [InlineData(1080, 1920, 0f, 5.4f)]
+    [InlineData(2400, 1080, 1f, 19.2f * 0.5f * 0.45f)]
     public void CameraSizeAdjustFitsTheDesignBackgroundAndMatchesTheCanvas(int width, int height, float match, float size)
     {
         Host.Configure(width: width, height: height);

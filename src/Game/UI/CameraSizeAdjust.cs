@@ -40,12 +40,12 @@ namespace Game.UI
 
          if (ppWidth)
          { // 宽度充满
-            // Integer division: 1080 / 100 is 10, so the size is 5.
-            bgCam.orthographicSize = ((DesignHeight / pixelsPerUnit) * 0.5f);
+            // 1080 pixels at 100 per unit are 10.8 units high, so the size is 5.4.
+            bgCam.orthographicSize = (((float)DesignHeight / pixelsPerUnit) * 0.5f);
             return;
          }
          // 高度充满
-         bgCam.orthographicSize = ((DesignWidth / pixelsPerUnit) * 0.5f * screenAspect);
+         bgCam.orthographicSize = (((float)DesignWidth / pixelsPerUnit) * 0.5f * screenAspect);
       }
 
    }
