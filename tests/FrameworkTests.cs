@@ -494,6 +494,13 @@ public class FrameworkTests : GameTest
         Assert.Equal((null, -1), (UITools.GetPanelDepthMaxMin(null, true), UITools.GetTargetMaxPanelDepth(null, true)));
     }
 
+    [Fact]
+    public void WithNoUIRootAndALoneRootCanvasTheUIRootComesFromItsPrefab()
+    {
+        new GameObject("Loose", typeof(RectTransform), typeof(Canvas));
+        Assert.Equal("UI Root", UIManager.Instance.Root.transform.parent.name);
+    }
+
     [Theory]
     [InlineData(1440, 1080, 133.333f, 100f)]
     [InlineData(2400, 1080, 100f, 125f)]

@@ -97,8 +97,8 @@ namespace Game.UI
 
         #region Init
         /// <summary>
-        /// Lookup order: an object named "UI Root", then the parent of the first root canvas whose
-        /// tag is not excluded, then a new instance of the prefab. Throws if no root or no canvas
+        /// Lookup order: an object named "UI Root", then the parent of the first root canvas that has
+        /// a parent and whose tag is not excluded, then a new instance of the prefab. Throws if no root or no canvas
         /// child is found.
         /// </summary>
         void InitUIRoot()
@@ -116,7 +116,7 @@ namespace Game.UI
 						//找到rootCanvas,排除有Tag的（如：新手）
 						for (int i = 0; i < canvasArr.Length; ++i)
 						{
-							if (canvasArr[i].isRootCanvas && !Array.Exists(UIResourceDefine.excludeTagsForUIRoot, (x) => { return x.Equals(canvasArr[i].gameObject.tag); }))
+							if (canvasArr[i].isRootCanvas && canvasArr[i].transform.parent != null && !Array.Exists(UIResourceDefine.excludeTagsForUIRoot, (x) => { return x.Equals(canvasArr[i].gameObject.tag); }))
 							{
 								uiRootGo = canvasArr[i].transform.parent.gameObject;
 								break;
