@@ -51,7 +51,8 @@ public class SDKManager : MonoBehaviour {
 
     /// <summary>
     /// Lazily finds an existing SDKManager in the scene or creates one whose concrete type depends
-    /// on the runtime platform. Callers must handle null once quitting has started.
+    /// on the runtime platform, and keeps it across scene loads. Callers must handle null once
+    /// quitting has started.
     /// </summary>
     public static SDKManager Instance {
         get {
@@ -82,6 +83,9 @@ public class SDKManager : MonoBehaviour {
                         // same object.
                         DontDestroyOnLoad(go);
                         Debuger.Log(_instance.GetType().Name + " is instance");
+                    }
+                    else {
+                        DontDestroyOnLoad(_instance.gameObject);
                     }
                 }
                 return _instance;

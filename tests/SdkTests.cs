@@ -43,6 +43,15 @@ public class SdkTests : GameTest
         Assert.Null(SDKManager.Instance);
     }
 
+    [Fact]
+    public void AnSdkManagerPlacedInTheFirstSceneIsKeptAcrossLoads()
+    {
+        var placed = new GameObject("SDK").AddComponent<SDKManager>();
+        Assert.Same(placed, SDKManager.Instance);
+        Host.LoadNow(1);
+        Assert.Same(placed, SDKManager.Instance);
+    }
+
     // Job 2
     [Fact]
     public void PollingTellsListenersWhenAnAdComesOrGoesAndANowCheckAsksTheSdk()
