@@ -351,6 +351,18 @@ public class FrameworkTests : GameTest
         Assert.ThrowsAny<Exception>(() => new MessageEvent(""));
     }
 
+    [Fact]
+    public void AListenerSendingAnotherMessageLeavesTheOtherListenersTheirTurn()
+    {
+        var type = "test." + Guid.NewGuid();
+        var heard = new List<string>();
+        MessageCenter.Instance.AddListener(type, m => { heard.Add("first"); MessageEvent.SendMsg(type + ".inner"); }, 1);
+        MessageCenter.Instance.AddListener(type + ".inner", m => heard.Add("inner"));
+        MessageCenter.Instance.AddListener(type, m => heard.Add("second"));
+        MessageEvent.SendMsg(type);
+        Assert.Equal(new[] { "first", "inner", "second" }, heard);
+    }
+
     // Coroutines and the main loop
 
     [Fact]

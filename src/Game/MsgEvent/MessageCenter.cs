@@ -31,11 +31,6 @@ namespace Game.MsgEvent
         /// listeners for the same type.
         /// </summary>
         private Dictionary<string, List<ListenerInfo>> m_DicGlobalMessageEvents = new Dictionary<string, List<ListenerInfo>>();
-        /// <summary>
-        /// Shared scratch copy, so listeners may add or remove themselves during dispatch without
-        /// breaking the loop.
-        /// </summary>
-        private List<ListenerInfo> m_DispatchTemp = new List<ListenerInfo>();
 
         public void AddListener(string messageType, Action<MessageEvent> dispachEvent, int priority = -1)
         {
@@ -140,16 +135,17 @@ namespace Game.MsgEvent
 
         private void DoMessageDispatcher(string messageType, MessageEvent message)
         {
+            // Each dispatch copies the listeners into its own pooled list, so listeners may add or
+            // remove themselves, or send another message, without breaking the loop.
+            List<ListenerInfo> dispatchTemp = ListPool<ListenerInfo>.Pop();
             List<ListenerInfo> eventList = null;
             if (m_DicMessageEvents.TryGetValue(messageType, out eventList))
             {
-                // A listener that sends another message reuses and clears this scratch list, so
-                // the outer loop stops early and skips its remaining listeners.
-                m_DispatchTemp.Clear();
-                m_DispatchTemp.AddRange(eventList);
-                for (int i = 0; i < m_DispatchTemp.Count; i++)
+                dispatchTemp.Clear();
+                dispatchTemp.AddRange(eventList);
+                for (int i = 0; i < dispatchTemp.Count; i++)
                 {
-                    Action<MessageEvent> dispachEvent = m_DispatchTemp[i].dispachEvent;
+                    Action<MessageEvent> dispachEvent = dispatchTemp[i].dispachEvent;
                     if (dispachEvent != null)
                     {
                         dispachEvent(message);
@@ -160,18 +156,18 @@ namespace Game.MsgEvent
             List<ListenerInfo> eventListGlobal = null;
             if (m_DicGlobalMessageEvents.TryGetValue(messageType, out eventListGlobal))
             {
-                m_DispatchTemp.Clear();
-                m_DispatchTemp.AddRange(eventListGlobal);
-                for (int i = 0; i < m_DispatchTemp.Count; i++)
+                dispatchTemp.Clear();
+                dispatchTemp.AddRange(eventListGlobal);
+                for (int i = 0; i < dispatchTemp.Count; i++)
                 {
-                    Action<MessageEvent> dispachEvent = m_DispatchTemp[i].dispachEvent;
+                    Action<MessageEvent> dispachEvent = dispatchTemp[i].dispachEvent;
                     if (dispachEvent != null)
                     {
                         dispachEvent(message);
                     }
                 }
             }
-            m_DispatchTemp.Clear();
+            ListPool<ListenerInfo>.Push(dispatchTemp);
         }
 
         /// <summary>
