@@ -106,9 +106,8 @@ namespace Game
         {
             if (m_DicDatas == null)
             {
-                // Unlike the generic enumerator, this returns null when nothing has been stored,
-                // so a non-generic foreach over an empty instance throws.
-                return null;
+                // Like the generic enumerator, nothing stored yet enumerates as empty.
+                return GetEnumerator();
             }
 
             return m_DicDatas.GetEnumerator();

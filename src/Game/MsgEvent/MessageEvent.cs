@@ -101,11 +101,10 @@ namespace Game.MsgEvent
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            // With no data this returns null instead of an empty enumerator, so non-generic
-            // foreach throws; the generic form yields nothing.
+            // With no data this yields nothing, as the generic form does.
             if (m_DicDatas != null)
                 return m_DicDatas.GetEnumerator();
-            return null;
+            return GetEnumerator();
         }
 
         public void Add(string key, object value)
