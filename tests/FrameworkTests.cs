@@ -648,6 +648,6 @@ public class FrameworkTests : GameTest
         fps.timeInterval = 0.45f;
         Host.Frames(5, 0.125f);
         Assert.Equal(0f, Time.timeScale);
-        Assert.Equal(new[] { "FPS: 11.1" }, Host.DrawGUI());
+        Assert.Equal(new[] { "FPS: 10.0" }, Host.DrawGUI());
     }
 }

@@ -36,9 +36,9 @@ namespace Game
             m_FpsTimer += deltaTime;        
             if (m_FpsTimer >= timeInterval)
             {
-                // Max guards a zero or negative interval. For example, 30 frames with a 0.5
-                // interval gives 60.
-                m_Fps = m_FramesCount / Mathf.Max(0.001f, timeInterval);
+                // Frames over the time measured, which can pass the interval. Max guards a zero
+                // time. For example, 30 frames in 0.5 seconds gives 60.
+                m_Fps = m_FramesCount / Mathf.Max(0.001f, m_FpsTimer);
                 m_FpsTimer = 0;
                 m_FramesCount = 0;
             }  
