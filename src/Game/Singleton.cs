@@ -34,10 +34,11 @@ namespace Game
                         // 所以lock后还要重新再判断一次
                         if (_instance == null)
                         {
-                            _instance = new T();
-                            // Init runs inside the lock, so other threads calling Instance wait
-                            // until OnInit finishes.
-                            _instance.Init();
+                            T instance = new T();
+                            // Init runs inside the lock and before the field is set, so other
+                            // threads calling Instance wait until OnInit finishes.
+                            instance.Init();
+                            _instance = instance;
                         }
                     }
                 }
