@@ -187,9 +187,9 @@ namespace Game.UI
                 return num;
             }
 
-            // Every character except digits and '.' is stripped, so "12.5kg" becomes "12.5" and
-            // parses as 12.5.
-            str = System.Text.RegularExpressions.Regex.Replace(str, @"[^\d.\d]", "");
+            // Every character except digits, '.' and signs is stripped, so "12.5kg" becomes "12.5"
+            // and parses as 12.5, and "-3kg" parses as -3.
+            str = System.Text.RegularExpressions.Regex.Replace(str, @"[^\d.+-]", "");
 
             if (System.Text.RegularExpressions.Regex.IsMatch(str, @"^[+-]?\d*[.]?\d*$"))
             {
