@@ -516,7 +516,7 @@ namespace SDK
 
         public override void SendEMail(string target, string title, string content)
         {
-            Uri uri = new Uri(string.Format("mailto:{0}?subject={1}&body={2}", target, title, content));
+            Uri uri = new Uri(string.Format("mailto:{0}?subject={1}&body={2}", target, Uri.EscapeDataString(title), Uri.EscapeDataString(content)));
             Application.OpenURL(uri.AbsoluteUri);
         }
 
