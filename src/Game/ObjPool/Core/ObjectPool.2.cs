@@ -51,11 +51,12 @@ namespace Game.ObjPool.Core
                     newOne.transform.SetParent(m_IdleParent, false);
                     newOne.SetActive(false);    //deactivate obj
 
-                    // Every instance must carry T. If it is missing, this throws after the
-                    // instance was created, and that instance is not tracked by the pool.
+                    // Every instance must carry T. If it is missing, the instance is destroyed
+                    // and this throws.
                     var newComp = newOne.GetComponent<T>();
                     if (newComp == null)
                     {
+                        GameObject.DestroyImmediate(newOne);
                         throw new System.Exception(string.Format("ObjectPool<{0}> : Alloc() : T is null! T = {0}", typeof(T).Name));
                     }
 
