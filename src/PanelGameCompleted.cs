@@ -99,9 +99,8 @@ public class PanelGameCompleted : BaseWindow, IWindowAnimation
                 _completeType = StatisticsHelper.CompleteType.fail;
             }
         }
-        // The isFirst argument passes HasPlayed, and steps passes the remaining steps rather than
-        // the steps used. The time is seconds since SetEnterType was called.
-        StatisticsHelper.CompleteLevel(_curlevel, _curMode, m_scoreInfo.starCounts, _completeType, LevelScoreMgr.Instance.HasPlayed(_curlevel, _curMode), LevelCtr.instance.GetRemainSteps(), Time.realtimeSinceStartup - sys.GetEnterTime());
+        // The time is seconds since SetEnterType was called.
+        StatisticsHelper.CompleteLevel(_curlevel, _curMode, m_scoreInfo.starCounts, _completeType, !LevelScoreMgr.Instance.HasPlayed(_curlevel, _curMode), LevelCtr.instance.levelStepsUsed, Time.realtimeSinceStartup - sys.GetEnterTime());
     }
 
     protected override void OnAfterShow(UIWindowContextData showData)

@@ -198,7 +198,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 			currentMode, 
 			LevelScoreMgr.Instance.GetStarCounts(currentLevelIndex,currentMode), 
 			success ? StatisticsHelper.EnterType.success_re : StatisticsHelper.EnterType.fail_re, 
-			LevelScoreMgr.Instance.HasPlayed(currentLevelIndex, currentMode));
+			!LevelScoreMgr.Instance.HasPlayed(currentLevelIndex, currentMode));
 	}
 
 	public void NextLevel()
@@ -214,7 +214,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 				currentMode, 
 				LevelScoreMgr.Instance.GetStarCounts(currentLevelIndex, currentMode), 
 				StatisticsHelper.EnterType.success_next, 
-				LevelScoreMgr.Instance.HasPlayed(currentLevelIndex, currentMode));
+				!LevelScoreMgr.Instance.HasPlayed(currentLevelIndex, currentMode));
 			return;
 		}
 		BackToHome();

@@ -95,7 +95,7 @@ public class StageItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		// system.
 		levelSystem.SetDifficulty (difficulty);
 		levelSystem.ShowStage (levelIndex, false);
-		StatisticsHelper.EnterLevel (levelIndex, difficulty, LevelScoreMgr.Instance.GetStarCounts (levelIndex, difficulty), StatisticsHelper.EnterType.list, LevelScoreMgr.Instance.HasPlayed (levelIndex, difficulty));
+		StatisticsHelper.EnterLevel (levelIndex, difficulty, LevelScoreMgr.Instance.GetStarCounts (levelIndex, difficulty), StatisticsHelper.EnterType.list, !LevelScoreMgr.Instance.HasPlayed (levelIndex, difficulty));
 	}
 	public void ChangeMode (GameDifficulty _difficulty) {
 		difficulty = _difficulty;

@@ -145,7 +145,7 @@ public class SdkTests : GameTest
         Host.Seconds(1);
         Host.Tap(UnityEngine.Object.FindObjectsOfType<StageItem>().First(i => i.GetDifficulty() == GameDifficulty.Easy).gameObject);
         Host.Seconds(1);
-        Assert.Equal(new object[] { "Level_Enter", "{\"level\":1,\"isPass\":0,\"isEnter\":\"list\",\"isFirst\":false,\"mode\":\"Easy\"}" }, Last("SendFlurryEvent"));
+        Assert.Equal(new object[] { "Level_Enter", "{\"level\":1,\"isPass\":0,\"isEnter\":\"list\",\"isFirst\":true,\"mode\":\"Easy\"}" }, Last("SendFlurryEvent"));
 
         var ring = GameObject.Find("CircleRing(Clone)");
         foreach (var cube in UnityEngine.Object.FindObjectsOfType<Cube>())
@@ -157,7 +157,7 @@ public class SdkTests : GameTest
         var level = LevelCtr.instance;
         var complete = (string)Last("SendFlurryEvent")[1];
         Assert.Matches("\"time\":[1-9]", complete);
-        Assert.Equal($"{{\"level\":1,\"isSuccess\":\"success\",\"isFirst\":false,\"star\":{level.scoreInfo.starCounts},\"steps\":{level.GetRemainSteps()},\"time\":T,\"mode\":\"Easy\"}}",
+        Assert.Equal($"{{\"level\":1,\"isSuccess\":\"success\",\"isFirst\":true,\"star\":{level.scoreInfo.starCounts},\"steps\":{level.levelStepsUsed},\"time\":T,\"mode\":\"Easy\"}}",
             Regex.Replace(complete, "\"time\":[0-9.E+-]+", "\"time\":T"));
         var saved = LevelScoreMgr.Instance;
         Assert.Equal(new[] { "Level,1,0", $"Level_num,{saved.GetTotalPassedLevels()},0", $"Star,{saved.GetTotalStars()},0" },
@@ -166,7 +166,7 @@ public class SdkTests : GameTest
         Host.Tap(UnityEngine.Object.FindObjectOfType<PanelGameCompleted>().transform.Find("Bottom/Retry").gameObject);
         Host.Seconds(1);
         Assert.Equal("Level_Enter", Last("SendFlurryEvent")[0]);
-        Assert.Contains("\"isEnter\":\"success_re\"", (string)Last("SendFlurryEvent")[1]);
+        Assert.Contains("\"isEnter\":\"success_re\",\"isFirst\":false", (string)Last("SendFlurryEvent")[1]);
         Assert.Empty(Host.exceptions);
     }
 
