@@ -368,7 +368,7 @@ public class PropsTests : GameTest
         var crate = new GameObject("Crate", typeof(BoxCollider2D)) { layer = LayerMask.NameToLayer("Character_Box") };
         crate.transform.position = new Vector3(0, -0.5f, 0);
         Host.Step();
-        float Lowest() { float y = 0; for (int i = 0; i < tramp.lr.positionCount; i++) y = Mathf.Min(y, tramp.lr.GetPosition(i).y); return y; }
+        float Lowest() => Heights(tramp).Min();
         Assert.True(Lowest() < -0.9f, "bent to " + Lowest());
         crate.SetActive(false);
         Host.Frames(300);
@@ -503,9 +503,7 @@ public class PropsTests : GameTest
         var thing = new GameObject("Thing", typeof(CircleCollider2D)) { layer = LayerMask.NameToLayer(layer) };
         thing.transform.position = new Vector3(1, -0.3f, 0);
         Host.Frames(2);
-        float lowest = 0;
-        for (int i = 0; i < tramp.lr.positionCount; i++) lowest = Mathf.Min(lowest, tramp.lr.GetPosition(i).y);
-        Assert.Equal(bends, lowest < -0.5f);
+        Assert.Equal(bends, Heights(tramp).Min() < -0.5f);
     }
 
     [Fact]

@@ -275,13 +275,9 @@ public class ScreensTests : GameTest
     {
         var levels = Path.Combine(temp, "Assets", "Resources", "Levels");
         File.Copy(Path.Combine(levels, "Level1.txt"), Path.Combine(levels, "Level" + index + ".txt"));
-        Boot(Config(14, 1, 1), index);
+        ToPopup(index, Config(14, 1, 1), index);
         var content = (RectTransform)In<PanelStageScrollSelect>("Scroll View/Viewport/Content").transform;
         content.sizeDelta = new Vector2(1080 * 3, content.sizeDelta.y);
-        Host.Tap(In<PanelGameStart>("StartButton"));
-        Host.Seconds(1.1f);
-        Host.Tap(Icon(index).gameObject);
-        Host.Seconds(0.6f);
         Host.Tap(Item(GameDifficulty.Easy).gameObject);
         Host.Seconds(1f);
         Host.Tap(In<PanelGamePlay>("Up/BackToHome"));
