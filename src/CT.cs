@@ -30,14 +30,14 @@ public class CT : MonoBehaviour
             Vector2 backForce = collision.transform.position - transform.position;
             // Force falls off linearly with distance and is clamped to 0..20; with force 200 and
             // reduceFac 100 it hits 0 at 2 units, so the push only acts at close range.
-            float forceValue = Mathf.Clamp((-reduceFac * backForce.magnitude + force), 0, 10 * 2f);
+            float forceValue = Mathf.Clamp((-reduceFac * backForce.magnitude + force), 0, 20f);
             collision.attachedRigidbody.AddForceAtPosition(backForce * forceValue, collision.transform.position);
         }
         else if (collision.CompareTag(isX ? ct_y : ct_x) || collision.CompareTag(cube))
         {
             // Direction is reversed here, from the other collider toward this one.
             Vector2 backForce = transform.position - collision.transform.position;
-            float forceValue = Mathf.Clamp((-reduceFac * backForce.magnitude + force), 0, 10 * 2f);
+            float forceValue = Mathf.Clamp((-reduceFac * backForce.magnitude + force), 0, 20f);
             collision.attachedRigidbody.AddForceAtPosition(backForce * forceValue, collision.transform.position);
         }
     }
