@@ -58,6 +58,6 @@ public class Car : MonoBehaviour
 
         // Speed is always 5 toward pos, whatever the distance. With pos 3 units right of the car,
         // velocity is (5, 0).
-        this.GetComponent<Rigidbody2D>().velocity = (Vector2)((pos - transform.position).normalized * 5f);
+        this.GetComponent<Rigidbody2D>().velocity = (pos - transform.position).normalized * 5f;
     }
 }
