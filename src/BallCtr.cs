@@ -243,7 +243,6 @@ public class BallCtr : MonoBehaviour
 
     IEnumerator HideDirPoints()
     {
-        int counts = preparePoints.Length;
         int startIndex = 0;
         // Shortens the shown path one point every 0.03s, recomputed from the ball's current
         // position.
