@@ -13,9 +13,9 @@ public class Plank : MonoBehaviour
     public Vector4 pRLeft;
     //被打断后的自己碰撞器信息（OffsetX，OffsetY，SizeX，SizeY）
     public Vector4 center;
-    private Vector3 p1;
-    private Vector3 p2;
-    private Vector3 p3;
+    private Vector3 rawPos;
+    private Vector3 rawPosR;
+    private Vector3 rawPosL;
     private Vector2 rawSize;
     private Vector2 rawOffset;
     //打碎的力
@@ -23,9 +23,9 @@ public class Plank : MonoBehaviour
     private void Start()
     {
         // The start positions are captured here so that OnResetPlank can put the pieces back.
-        p1 = transform.position;
-        p2 = pR.position;
-        p3 = pL.position;
+        rawPos = transform.position;
+        rawPosR = pR.position;
+        rawPosL = pL.position;
         var collider2D = GetComponent<BoxCollider2D>();
         rawSize = collider2D.size;
         rawOffset = collider2D.offset;
@@ -38,8 +38,8 @@ public class Plank : MonoBehaviour
 
     void OnResetPlank()
     {
-        transform.position = p1;
-        pR.position = p2;
+        transform.position = rawPos;
+        pR.position = rawPosR;
         // The pieces are reparented before their local rotation and scale are reset, so those
         // values are relative to the plank again.
         pL.SetParent(transform);
@@ -47,7 +47,7 @@ public class Plank : MonoBehaviour
         // With simulation off, the reattached pieces stop falling and move with the plank.
         pR.GetComponent<Rigidbody2D>().simulated = false;
         pR.localEulerAngles = Vector3.zero;
-        pL.position = p3;
+        pL.position = rawPosL;
         pL.GetComponent<Rigidbody2D>().simulated = false;
         pL.localEulerAngles = Vector3.zero;
         pL.localScale = Vector3.one;
