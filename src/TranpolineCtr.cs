@@ -123,10 +123,10 @@ public class TranpolineCtr : MonoBehaviour
         if (!hasInit) return;
 
         //射线碰撞到的碰撞器的数量
-        int l = Physics2D.OverlapAreaNonAlloc(head.position, transform.TransformPoint(tailDown), hit2Ds, layer);
+        int hitCount = Physics2D.OverlapAreaNonAlloc(head.position, transform.TransformPoint(tailDown), hit2Ds, layer);
 
         //将碰撞点设为中间要被插值的控制点
-        _HitToSetPoints(hit2Ds, l);
+        _HitToSetPoints(hit2Ds, hitCount);
 
         //测试控制点
         List<Vector3> getPoints = _ModifyControlPoints(testpoints);
