@@ -296,11 +296,11 @@ public class TranpolineCtr : MonoBehaviour
                 }
 
                 //每一个控制点之间的距离
-                float num = Vector3.Distance(_GetPoints(points, i), _GetPoints(points, i - 1));
+                float segmentDis = Vector3.Distance(_GetPoints(points, i), _GetPoints(points, i - 1));
 
-                for (float j = 0; j <= num; j += dis)
+                for (float j = 0; j <= segmentDis; j += dis)
                 {
-                    float t = (j / num);
+                    float t = (j / segmentDis);
 
                     ps[x].Move(_CatMullRom(t).y);
 
