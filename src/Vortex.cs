@@ -55,9 +55,9 @@ public class Vortex : MonoBehaviour
 
         if (!isCanGetIn)
         {
-            ParticleSystem[] parss = GetComponentsInChildren<ParticleSystem>();
+            ParticleSystem[] particleSystems = GetComponentsInChildren<ParticleSystem>();
 
-            foreach (ParticleSystem p in parss)
+            foreach (ParticleSystem p in particleSystems)
             {
                 var main = p.main;
                 main.startColor = new Color(0f, 0f, 0f, .5f);
