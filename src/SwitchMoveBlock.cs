@@ -47,7 +47,7 @@ public class SwitchMoveBlock : MonoBehaviour
         }
         // The direction is taken from the saved start position rather than the current position,
         // so the block always moves along the same line.
-        var dir = (((Vector2)destinationPoint.position - beforeTriggerPos)).normalized;
+        var dir = ((Vector2)destinationPoint.position - beforeTriggerPos).normalized;
         blockRb.velocity = dir * triggerSpeed;
         hasTriggered = true;   
         GetComponent<SpriteRenderer>().sprite = btnChanged;
@@ -57,7 +57,7 @@ public class SwitchMoveBlock : MonoBehaviour
     {
         if (hasTriggered)
         {
-            var dis = (((Vector2)blockRb.transform.position - beforeTriggerPos)).magnitude;
+            var dis = ((Vector2)blockRb.transform.position - beforeTriggerPos).magnitude;
             // The block stops once it has moved at least maxDis. It can overshoot by up to one
             // frame of motion.
             if (dis >= maxDis)
