@@ -46,7 +46,7 @@ namespace Game.MsgEvent
             }
             // The same delegate is registered at most once per type; a second add with another
             // priority is ignored rather than re-sorted.
-            if (!listsListener.Exists(x => (Delegate)x.dispachEvent == (Delegate)dispachEvent))
+            if (!listsListener.Exists(x => x.dispachEvent == dispachEvent))
             {
                 ListenerInfo listenerInfo = new ListenerInfo();
                 listenerInfo.dispachEvent = dispachEvent;
@@ -67,7 +67,7 @@ namespace Game.MsgEvent
                 listsListener = new List<ListenerInfo>();
                 m_DicGlobalMessageEvents.Add(messageType, listsListener);
             }
-            if (!listsListener.Exists(x => (Delegate)x.dispachEvent == (Delegate)dispachEvent))
+            if (!listsListener.Exists(x => x.dispachEvent == dispachEvent))
             {
                 ListenerInfo listenerInfo = new ListenerInfo();
                 listenerInfo.dispachEvent = dispachEvent;
@@ -85,7 +85,7 @@ namespace Game.MsgEvent
             List<ListenerInfo> listsListener = null;
             if (m_DicMessageEvents.TryGetValue(messageType, out listsListener))
             {
-                int index = listsListener.FindIndex(x => (Delegate)x.dispachEvent == (Delegate)dispachEvent);
+                int index = listsListener.FindIndex(x => x.dispachEvent == dispachEvent);
                 if (index != -1)
                 {
                     // Clearing before removal stops a dispatch already in progress from calling
