@@ -178,17 +178,17 @@ namespace Game.MsgEvent
             // Higher priority comes first; equal priorities keep insertion order because insertion
             // happens only before a strictly lower one. E.g. priorities 5, 0, 0 and a new 0 give
             // 5, 0, 0, 0 with the new one last.
-            bool flag = false;
+            bool inserted = false;
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i].priority < item.priority)
                 {
                     list.Insert(i, item);
-                    flag = true;
+                    inserted = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!inserted)
             {
                 list.Add(item);
             }
