@@ -52,7 +52,7 @@ namespace Game.ObjPool.Core
 
             for (int i = 0; i < allocCount; i++)
             {
-                var newOne = GameObject.Instantiate(m_Prefab) as GameObject;
+                var newOne = GameObject.Instantiate(m_Prefab);
                 if (newOne != null)
                 {
                     // The false argument keeps the prefab's local pose under the idle holder

@@ -45,7 +45,7 @@ namespace Game.ObjPool.Core
 
             for (int i = 0; i < allocCount; i++)
             {
-                var newOne = GameObject.Instantiate(m_Prefab) as GameObject;
+                var newOne = GameObject.Instantiate(m_Prefab);
                 if (newOne != null)
                 {
                     newOne.transform.SetParent(m_IdleParent, false);

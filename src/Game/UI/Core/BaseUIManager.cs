@@ -533,7 +533,7 @@ namespace Game.UI.Core
             }
 
             //生成游戏物体
-            GameObject uiObject = (GameObject)UnityEngine.Object.Instantiate(uiPrefab);
+            GameObject uiObject = UnityEngine.Object.Instantiate(uiPrefab);
             //从生成的ui游戏物体获取脚本
             BaseWindow window = GetOrBindScript(type, uiObject);
             if (window != null)
