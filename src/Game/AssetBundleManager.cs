@@ -128,15 +128,15 @@ namespace Game
             }
 
             //移除之前已经加载的部分
-            List<string> newList2 = new List<string>(loadNames);
-            for (int i = newList2.Count - 1; i >= 0; i--)
+            List<string> notLoadedList = new List<string>(loadNames);
+            for (int i = notLoadedList.Count - 1; i >= 0; i--)
             {
-                if (m_AssetBundlesDic.ContainsKey(newList2[i]))
+                if (m_AssetBundlesDic.ContainsKey(notLoadedList[i]))
                 {
-                    newList2.RemoveAt(i);
+                    notLoadedList.RemoveAt(i);
                 }
             }
-            loadNames = newList2.ToArray();
+            loadNames = notLoadedList.ToArray();
 
             string[] paths = new string[loadNames.Length];
             for (int i = 0; i < loadNames.Length; i++)
