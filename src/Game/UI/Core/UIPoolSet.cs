@@ -99,7 +99,7 @@ namespace Game.UI.Core
                     // The context object is reused across take-outs, but poolId and putback are
                     // rebound every time.
                     obj.poolContext.poolId = poolId;
-                    obj.poolContext.putback = new Func<IPoolObject, bool>(PutBack);
+                    obj.poolContext.putback = PutBack;
                     return obj;
                 }
             }
