@@ -569,7 +569,7 @@ namespace Game.UI.Core
             if(window != null)
             {
                 Transform root = GetTargetWindowRoot(window.WindowProperty.windowType);
-                root.AddChildToTarget(window.transform, isExistOnInit ? false : true, false);
+                root.AddChildToTarget(window.transform, !isExistOnInit, false);
                 // This must run only once per window instance, because AddWindow throws for an
                 // already-registered type.
                 AddWindow(window);
