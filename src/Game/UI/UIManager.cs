@@ -128,7 +128,7 @@ namespace Game.UI
 				if (uiRootGo == null)
 				{
 					//查找预设对象
-					GameObject uiRootPerfab = LoadPrefab("UIPrefabs/UI Root");
+					GameObject uiRootPerfab = LoadPrefab(UIResourceDefine.uiRootPrefabPath);
 					if (uiRootPerfab != null)
 					{
 						uiRootGo = GameObject.Instantiate(uiRootPerfab);
