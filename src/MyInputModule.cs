@@ -24,8 +24,8 @@ public class MyInputModule : StandaloneInputModule {
 		{
 			return null;
 		}
-		bool fb1,fb2;
-		var pointerData = GetTouchPointerEventData(UnityEngine.Input.GetTouch(i), out fb1, out fb2);
+		bool pressed,released;
+		var pointerData = GetTouchPointerEventData(UnityEngine.Input.GetTouch(i), out pressed, out released);
 		return pointerData.pointerCurrentRaycast.gameObject;
 	}
 
