@@ -205,7 +205,7 @@ public class SDKManager : MonoBehaviour {
     /// banner广告
     /// </summary>
     /// <param name="pos">-1:屏幕顶部居中，-2:屏幕底部居中，-3:屏幕左上角，-4:屏幕右上角，-5:屏幕左下角，-6:屏幕右下角</param>
-    public virtual bool ShowOrHideBannerAD(bool flag, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM) {
+    public virtual bool ShowOrHideBannerAD(bool show, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM) {
         return false;
     }
 
@@ -213,7 +213,7 @@ public class SDKManager : MonoBehaviour {
     /// native banner广告
     /// </summary>
     /// <param name="pos">-1:屏幕顶部居中，-2:屏幕底部居中，-3:屏幕左上角，-4:屏幕右上角，-5:屏幕左下角，-6:屏幕右下角</param>
-    public virtual bool ShowOrHideBNativeBannerAD(bool flag, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM) {
+    public virtual bool ShowOrHideBNativeBannerAD(bool show, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM) {
         return false;
     }
 

@@ -245,7 +245,7 @@ namespace SDK
         }
 
         //--------------显示或者隐藏横幅广告--------------
-        public override bool ShowOrHideBannerAD(bool flag, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
+        public override bool ShowOrHideBannerAD(bool show, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
         {
             bool b = false;
             if (jo == null || !mInitFlag)
@@ -253,7 +253,7 @@ namespace SDK
                 return b;
             }
 
-            if (flag)
+            if (show)
             {
                 jo.Call("ShowBottomADBannar", setSDKTargetLayout(pos));
                 b = true;
@@ -267,7 +267,7 @@ namespace SDK
             return b;
         }
         
-        public override bool ShowOrHideBNativeBannerAD(bool flag, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
+        public override bool ShowOrHideBNativeBannerAD(bool show, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
         {
             bool b = false;
             if (jo == null || !mInitFlag)
@@ -275,7 +275,7 @@ namespace SDK
                 return b;
             }
 
-            if (flag)
+            if (show)
             {
                 jo.Call("ShowNativeADBannar", setSDKTargetLayout(pos));
                 b = true;
@@ -548,9 +548,9 @@ namespace SDK
 
 
         //--------------显示或者隐藏横幅广告--------------
-        public override bool ShowOrHideBannerAD(bool flag, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
+        public override bool ShowOrHideBannerAD(bool show, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
         {
-            if (flag)
+            if (show)
             {
                 IOSInterface.ShowADBannar();
             }
@@ -562,7 +562,7 @@ namespace SDK
             return true;
         }
        
-        public override bool ShowOrHideBNativeBannerAD(bool flag, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
+        public override bool ShowOrHideBNativeBannerAD(bool show, SDKTargetLayout pos = SDKTargetLayout.ADPOS_BOTTOM)
         {
             return false;
         }
