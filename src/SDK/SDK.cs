@@ -53,17 +53,17 @@ namespace SDK
 
         public override bool CheckSingleSDKState(string id)
         {
-            bool b = false;
+            bool found = false;
             for (int i = 0; i < SDKInitResult.Length; i++)
             {
                 if (SDKInitResult[i] == id)
                 {
-                    b = true;
+                    found = true;
                     break;
                 }
             }
 
-            return b;
+            return found;
         }
 
         string setSDKTargetLayout(SDKTargetLayout pos)
