@@ -180,11 +180,11 @@ namespace Game.UI
         {
             // Stays 0 for null or empty input, input failing the pattern, or input that does not
             // parse, such as ".".
-            float num=0f;
+            float value=0f;
 
             if (string.IsNullOrEmpty(str))
             {
-                return num;
+                return value;
             }
 
             // Every character except digits, '.' and signs is stripped, so "12.5kg" becomes "12.5"
@@ -194,11 +194,11 @@ namespace Game.UI
             if (System.Text.RegularExpressions.Regex.IsMatch(str, @"^[+-]?\d*[.]?\d*$"))
             {
 
-                float.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num);
-                Debug.Log(num);
+                float.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
+                Debug.Log(value);
 
             }
-            return num;
+            return value;
         }
     }
 }
