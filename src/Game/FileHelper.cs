@@ -32,8 +32,7 @@ namespace Game
                     case LoadType.IO:
                         try
                         {
-                            byte[] retByte = File.ReadAllBytes(filePath);
-                            return retByte;
+                            return File.ReadAllBytes(filePath);
                         }
                         catch
                         {
@@ -65,8 +64,7 @@ namespace Game
                     case LoadType.IO:
                         try
                         {
-                            string retText = File.ReadAllText(filePath);
-                            return retText;
+                            return File.ReadAllText(filePath);
                         }
                         catch
                         {
