@@ -131,12 +131,12 @@ namespace Game.ObjPool
         {
             if (!string.IsNullOrEmpty(objectName))
             {
-                Core.ObjectPool comp = null;
-                if (m_PoolDic.TryGetValue((objectName), out comp))
+                Core.ObjectPool pool = null;
+                if (m_PoolDic.TryGetValue((objectName), out pool))
                 {
-                    if (comp != null)
+                    if (pool != null)
                     {
-                        return comp;
+                        return pool;
                     }
                     else
                     {

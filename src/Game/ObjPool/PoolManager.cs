@@ -96,12 +96,12 @@ namespace Game.ObjPool
         /// <returns></returns>
         private Core.ObjectPool<IPoolObject> GetPool(int poolId)
         {
-            Core.ObjectPool<IPoolObject> comp = null;
-            if (m_PoolsDic.TryGetValue((poolId), out comp))
+            Core.ObjectPool<IPoolObject> pool = null;
+            if (m_PoolsDic.TryGetValue((poolId), out pool))
             {
-                if (comp != null)
+                if (pool != null)
                 {
-                    return comp;
+                    return pool;
                 }
                 else
                 {
