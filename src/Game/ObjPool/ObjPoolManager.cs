@@ -132,7 +132,7 @@ namespace Game.ObjPool
             if (!string.IsNullOrEmpty(objectName))
             {
                 Core.ObjectPool pool = null;
-                if (m_PoolDic.TryGetValue((objectName), out pool))
+                if (m_PoolDic.TryGetValue(objectName, out pool))
                 {
                     if (pool != null)
                     {

@@ -97,7 +97,7 @@ namespace Game.ObjPool
         private Core.ObjectPool<IPoolObject> GetPool(int poolId)
         {
             Core.ObjectPool<IPoolObject> pool = null;
-            if (m_PoolsDic.TryGetValue((poolId), out pool))
+            if (m_PoolsDic.TryGetValue(poolId, out pool))
             {
                 if (pool != null)
                 {
