@@ -98,18 +98,18 @@ public class GameSystem : UnitySingleton<GameSystem>
     /// <summary>
     /// 场景加载完毕的时候调用
     /// </summary>
-    /// <param name="arg1"></param>
-    /// <param name="arg2"></param>
-    void OnSceneLoaded(Scene arg1, LoadSceneMode arg2)
+    /// <param name="scene"></param>
+    /// <param name="mode"></param>
+    void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
     }
 
     /// <summary>
     /// 场景切换完毕的时候触发
     /// </summary>
-    /// <param name="arg1"></param>
+    /// <param name="previousScene"></param>
     /// <param name="activeScene"></param>
-    void OnActiveSceneChanged(Scene arg1, Scene activeScene)
+    void OnActiveSceneChanged(Scene previousScene, Scene activeScene)
     {
     }
 
