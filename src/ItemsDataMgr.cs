@@ -30,9 +30,9 @@ public class ItemsDataMgr : MonoBehaviour
     /// </summary>
     /// <param name="data"></param>
     /// <param name="parent"></param>
-    /// <param name="sb"></param>
+    /// <param name="siblingIndex"></param>
     /// <returns></returns>
-    public static GameObject InitItem(ItemsData data, Transform parent = null, int sb = -1)
+    public static GameObject InitItem(ItemsData data, Transform parent = null, int siblingIndex = -1)
     {
         // With no parent given, objects go under the scene object named "Items". If that object
         // doesn't exist, Find returns null and this throws.
@@ -59,10 +59,10 @@ public class ItemsDataMgr : MonoBehaviour
         // Passing false keeps the prefab's local transform under the parent rather than its world
         // position.
         GameObject go = Instantiate(prefab, parent, false);
-        // A negative sb keeps the default, which puts the object last among its siblings.
-        if (sb >= 0)
+        // A negative siblingIndex keeps the default, which puts the object last among its siblings.
+        if (siblingIndex >= 0)
         {
-            go.transform.SetSiblingIndex(sb);
+            go.transform.SetSiblingIndex(siblingIndex);
         }
         return go;
     }
