@@ -187,18 +187,18 @@ public static class LevelHelper
         // Lines are split on newline only. Line i+2 is parsed as item i, with its concrete type
         // chosen by the type listed on line 1.
         string[] lines = text.Split('\n');
-        List<ItemsTpye> itemsTpMid = JsonMapper.ToObject<List<ItemsTpye>>(lines[0]);
+        List<ItemsTpye> itemsTypes = JsonMapper.ToObject<List<ItemsTpye>>(lines[0]);
 
         SceneData sceneData = JsonMapper.ToObject<SceneData>(lines[1]);
         var items = new List<ItemsData>();
-        for (int i = 0; i < itemsTpMid.Count; ++i)
+        for (int i = 0; i < itemsTypes.Count; ++i)
         {
-            ItemsData item = JsonMapper.ToObject(lines[i + 2], ItemsTable.table[itemsTpMid[i]].dataType) as ItemsData;
+            ItemsData item = JsonMapper.ToObject(lines[i + 2], ItemsTable.table[itemsTypes[i]].dataType) as ItemsData;
             items.Add(item);
         }
 
         LevelData levelData = new LevelData();
-        levelData.itemsTypes = itemsTpMid;
+        levelData.itemsTypes = itemsTypes;
         levelData.itemsDatas = items;
         levelData.sceneData = sceneData;
 
