@@ -137,12 +137,12 @@ public static class LevelHelper
         }
 
 
-        var MapLevelInfo = GetLevelCounts();
+        var levelCounts = GetLevelCounts();
         // An index of -1 means a new level numbered one past the current file count. The count
         // includes files of every difficulty.
         if (index == -1)
         {
-            index = MapLevelInfo[0][0] + 1;
+            index = levelCounts[0][0] + 1;
         }
         
         string path = GetLevelPath(index);
@@ -160,7 +160,7 @@ public static class LevelHelper
             sr.Write(JsonMapper.ToJson(GetLevelCounts()));
         }
 
-        Debug.Log("total lv counts : " + MapLevelInfo);
+        Debug.Log("total lv counts : " + levelCounts);
     }
 
     /// <summary>
