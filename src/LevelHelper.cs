@@ -40,18 +40,18 @@ public static class LevelHelper
                 allMapData[0][0]++;
                 string str = file.Name.Replace(".txt", string.Empty);
                 str = str.Replace("Level", string.Empty);
-                var ind = int.Parse(str);
-                if (ind < 10000)
+                var levelID = int.Parse(str);
+                if (levelID < 10000)
                 {
-                    allMapData[1].Add(ind);
+                    allMapData[1].Add(levelID);
                 }
-                else if (ind < 20000 && ind > 10000)
+                else if (levelID < 20000 && levelID > 10000)
                 {
-                    allMapData[2].Add(ind);
+                    allMapData[2].Add(levelID);
                 }
-                else if (ind < 30000 && ind > 20000)
+                else if (levelID < 30000 && levelID > 20000)
                 {
-                    allMapData[3].Add(ind);
+                    allMapData[3].Add(levelID);
                 }
             }
         }
