@@ -48,7 +48,7 @@ public class LevelScoreMgr
     }
 
 
-    List<List<int>> lvCs;     //0:总关卡  1：easy难度的关卡id 2：Normal 关卡ID  3：Hard
+    List<List<int>> levelCounts;     //0:总关卡  1：easy难度的关卡id 2：Normal 关卡ID  3：Hard
 
     /// <summary>
     /// Builds totalScores from the saved JSON, then adds an entry for every configured level ID not
@@ -84,16 +84,16 @@ public class LevelScoreMgr
         }
         // Config layout: row 0 holds the total level count in its first cell; rows 1..3 list the
         // level IDs for Easy, Normal and Hard.
-        lvCs = JsonMapper.ToObject<List<List<int>>>(Resources.Load<TextAsset>("Levels/LevelConfig").text);
-        int totalLv = lvCs[0][0];
+        levelCounts = JsonMapper.ToObject<List<List<int>>>(Resources.Load<TextAsset>("Levels/LevelConfig").text);
+        int totalLv = levelCounts[0][0];
         // New levels are only added when the save has fewer entries than the configured total; a
         // save with the same count but different IDs gets no new entries.
         if (this.totalScores.Count < totalLv)
         {
             //添加新关卡的字段
-            for (int i = 1; i < lvCs.Count; i++)
+            for (int i = 1; i < levelCounts.Count; i++)
             {
-                List<int> lvids = lvCs[i];
+                List<int> lvids = levelCounts[i];
                 foreach (var item in lvids)
                 {
                     if(!totalScores.ContainsKey(item))
@@ -190,7 +190,7 @@ public class LevelScoreMgr
     public int GetTotalLevelCounts()
     {
         // Reads the configured total, not the number of entries in TotalScores.
-        return lvCs[0][0];
+        return levelCounts[0][0];
     }
 
     /// <summary>
@@ -202,13 +202,13 @@ public class LevelScoreMgr
         switch (gameDifficulty)
         {
             case GameDifficulty.Easy:
-                return lvCs[1].Count;
+                return levelCounts[1].Count;
 
             case GameDifficulty.Normal:
-                return lvCs[2].Count;
+                return levelCounts[2].Count;
 
             case GameDifficulty.Hard:
-                return lvCs[3].Count;
+                return levelCounts[3].Count;
         }
 
         return 0;
@@ -224,13 +224,13 @@ public class LevelScoreMgr
         switch (gameDifficulty)
         {
             case GameDifficulty.Easy:
-                return lvCs[1];
+                return levelCounts[1];
 
             case GameDifficulty.Normal:
-                return lvCs[2];
+                return levelCounts[2];
 
             case GameDifficulty.Hard:
-                return lvCs[3];
+                return levelCounts[3];
         }
 
         return null;
