@@ -93,8 +93,8 @@ public class LevelScoreMgr
             //添加新关卡的字段
             for (int i = 1; i < levelCounts.Count; i++)
             {
-                List<int> lvids = levelCounts[i];
-                foreach (var item in lvids)
+                List<int> levelIDs = levelCounts[i];
+                foreach (var item in levelIDs)
                 {
                     if(!totalScores.ContainsKey(item))
                     {
