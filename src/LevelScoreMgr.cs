@@ -59,11 +59,11 @@ public class LevelScoreMgr
         //从PlayerPrefs 文件中读取存档，然后赋值给 totalScores
         try
         {
-            if (PlayerPrefs.HasKey("PlayerScoreRecord"))
+            if (PlayerPrefs.HasKey(Defines.PlayerScoreRecord))
             {
                 // Saved keys are strings because the JSON object keys are strings; they are turned
                 // back into ints below.
-                Dictionary<string, LevelInfo> levels = JsonMapper.ToObject<Dictionary<string, LevelInfo>>(PlayerPrefs.GetString("PlayerScoreRecord"));
+                Dictionary<string, LevelInfo> levels = JsonMapper.ToObject<Dictionary<string, LevelInfo>>(PlayerPrefs.GetString(Defines.PlayerScoreRecord));
                 totalScores = new Dictionary<int, LevelInfo>();
                 foreach (var item in levels)
                 {
@@ -146,7 +146,7 @@ public class LevelScoreMgr
         }
         string jsonData = JsonMapper.ToJson(scoreToSave); //保存成json数据
 
-        PlayerPrefs.SetString("PlayerScoreRecord", jsonData);
+        PlayerPrefs.SetString(Defines.PlayerScoreRecord, jsonData);
     }
     /// <summary>
     /// 将关卡解锁功能
