@@ -52,7 +52,7 @@ public class ItemsDataMgr : MonoBehaviour
         {
             // The path is built as Resources/Prefabs/ plus the name from the table. If the prefab
             // is missing, null is cached and Instantiate then fails.
-            prefab = Resources.Load<GameObject>("Prefabs/" + ItemsTable.table[item].prefabName);
+            prefab = Resources.Load<GameObject>(Defines.prefabsFolderPath + ItemsTable.table[item].prefabName);
             prefabs.Add(item, prefab);
         }
 

@@ -153,7 +153,7 @@ public static class LevelHelper
         Debug.Log("save level : " + index);
 
 
-        var levelConfigPath = Defines.levelScenePath + "LevelConfig.txt";
+        var levelConfigPath = Defines.levelScenePath + Defines.levelConfigName + Defines.fileSuffix;
 
         using (StreamWriter sr = new StreamWriter(levelConfigPath, false))
         {
@@ -182,7 +182,7 @@ public static class LevelHelper
     /// <returns></returns>
     public static LevelData GetLevelData(string levelName)
     {
-        string text = Resources.Load<TextAsset>("Levels/" + levelName).text;
+        string text = Resources.Load<TextAsset>(Defines.resourcesLevelsPath + levelName).text;
 
         // Lines are split on newline only. Line i+2 is parsed as item i, with its concrete type
         // chosen by the type listed on line 1.
@@ -227,7 +227,7 @@ public static class LevelHelper
         // timings are applied in SetCameraAndItems.
         for (int i = 0; i < sceneData.fsCamDatas.Count; ++i)
         {
-            GameObject levelCam = MonoBehaviour.Instantiate(Resources.Load<GameObject>("Prefabs/FirstShowCam"),
+            GameObject levelCam = MonoBehaviour.Instantiate(Resources.Load<GameObject>(Defines.firstShowCamPath),
                 firstShowCamRoot,
                 false);
             levelCam.SetActive(false);
@@ -290,18 +290,18 @@ public static class LevelHelper
 
     public static string GetLevelName(int level)
     {
-        return "Level" + level.ToString();
+        return Defines.levelPreName + level.ToString();
     }
 
     public static string GetLevelPath(string levelName)
     {
-        return Defines.levelScenePath + levelName + ".txt";
+        return Defines.levelScenePath + levelName + Defines.fileSuffix;
     }
 
 
     public static string GetLevelPath(int l)
     {
-        return Defines.levelScenePath + "Level" + l.ToString() + ".txt";
+        return Defines.levelScenePath + Defines.levelPreName + l.ToString() + Defines.fileSuffix;
     }
 
 

@@ -84,7 +84,7 @@ public class LevelScoreMgr
         }
         // Config layout: row 0 holds the total level count in its first cell; rows 1..3 list the
         // level IDs for Easy, Normal and Hard.
-        levelCounts = JsonMapper.ToObject<List<List<int>>>(Resources.Load<TextAsset>("Levels/LevelConfig").text);
+        levelCounts = JsonMapper.ToObject<List<List<int>>>(Resources.Load<TextAsset>(Defines.resourcesLevelsPath + Defines.levelConfigName).text);
         int totalLv = levelCounts[0][0];
         // New levels are only added when the save has fewer entries than the configured total; a
         // save with the same count but different IDs gets no new entries.
