@@ -224,16 +224,16 @@ public class LevelCtr : MonoBehaviour
 
         int stars = 0;
 
-        var startPercent = starsAmount * 100f;
-        if (startPercent >= curLevelData.sceneData.threeStar)
+        var starsPercent = starsAmount * 100f;
+        if (starsPercent >= curLevelData.sceneData.threeStar)
         {
             stars = 3;
         }
-        else if (startPercent >= curLevelData.sceneData.twoStar)
+        else if (starsPercent >= curLevelData.sceneData.twoStar)
         {
             stars = 2;
         }
-        else if (startPercent >= curLevelData.sceneData.oneStar)
+        else if (starsPercent >= curLevelData.sceneData.oneStar)
         {
             stars = 1;
         }
