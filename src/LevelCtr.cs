@@ -438,9 +438,8 @@ public class LevelCtr : MonoBehaviour
                 Tweener pmMovePosAnim = moveCam.transform.DOMove(nextCamTr.position, moveTime).OnComplete(
                     delegate
                     {
-                        Transform nextCamTrLocal = nextCamTr;
                         moveCam.gameObject.SetActive(false);
-                        nextCamTrLocal.gameObject.SetActive(true);
+                        nextCamTr.gameObject.SetActive(true);
                     });
 
                 Tweener pmScaleAnim =
