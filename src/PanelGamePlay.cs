@@ -258,22 +258,22 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 
 	private void RegisterEvent()
 	{
-		Singleton<GameResponse>.Instance.onCubePushed += new Action<ScoreInfo>(onCubePushed);
-		Singleton<GameResponse>.Instance.onLevelFinish += new Action<ScoreInfo>(onLevelFinish);
-		Singleton<GameResponse>.Instance.onLevelPass += new Action<ScoreInfo>(onLevelPass);
-		Singleton<GameResponse>.Instance.onLevelCameraMoveFinish += new Action(onLevelCameraMoveFinish);
-		Singleton<GameResponse>.Instance.onPressUp += new Action<Vector2>(onPressUp);
-		Singleton<GameResponse>.Instance.onPressDown += new Action<Vector2>(onPressDown);
+		Singleton<GameResponse>.Instance.onCubePushed += onCubePushed;
+		Singleton<GameResponse>.Instance.onLevelFinish += onLevelFinish;
+		Singleton<GameResponse>.Instance.onLevelPass += onLevelPass;
+		Singleton<GameResponse>.Instance.onLevelCameraMoveFinish += onLevelCameraMoveFinish;
+		Singleton<GameResponse>.Instance.onPressUp += onPressUp;
+		Singleton<GameResponse>.Instance.onPressDown += onPressDown;
 	}
 
 	private void ReleaseEvent()
 	{
-		Singleton<GameResponse>.Instance.onCubePushed -= new Action<ScoreInfo>(onCubePushed);
-		Singleton<GameResponse>.Instance.onLevelFinish -= new Action<ScoreInfo>(onLevelFinish);
-		Singleton<GameResponse>.Instance.onLevelPass -= new Action<ScoreInfo>(onLevelPass);
-		Singleton<GameResponse>.Instance.onLevelCameraMoveFinish -= new Action(onLevelCameraMoveFinish);
-		Singleton<GameResponse>.Instance.onPressUp -= new Action<Vector2>(onPressUp);
-		Singleton<GameResponse>.Instance.onPressDown -= new Action<Vector2>(onPressDown);
+		Singleton<GameResponse>.Instance.onCubePushed -= onCubePushed;
+		Singleton<GameResponse>.Instance.onLevelFinish -= onLevelFinish;
+		Singleton<GameResponse>.Instance.onLevelPass -= onLevelPass;
+		Singleton<GameResponse>.Instance.onLevelCameraMoveFinish -= onLevelCameraMoveFinish;
+		Singleton<GameResponse>.Instance.onPressUp -= onPressUp;
+		Singleton<GameResponse>.Instance.onPressDown -= onPressDown;
 	}
 
 	private void onCubePushed(ScoreInfo info)
@@ -344,7 +344,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 	private void onLevelCameraMoveFinish()
 	{
 		// The seal animation starts only after the camera has settled on the level.
-		ActionStart(new Action(BeginActionComplete));
+		ActionStart(BeginActionComplete);
 	}
 
 	private void onPressUp(Vector2 vec)
