@@ -228,7 +228,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 	{
 		Transform transforms = m_Stars[_stars - 1].transform;
 		transforms.gameObject.SetActive(true);
-		transforms.DOScale(new Vector3(1f, 1f, 1f), 0.2f).SetDelay<Tweener>(delay).OnStart<Tweener>(delegate()
+		transforms.DOScale(new Vector3(1f, 1f, 1f), 0.2f).SetDelay(delay).OnStart(delegate()
 		{
 			UnitySingleton<SoundManager>.Instance.PlaySound2D("星", 1f);
 		});
@@ -237,7 +237,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 	private void SetDefaultStars()
 	{
 		Image[] mStars = m_Stars;
-		for (int i = 0; i < (int)mStars.Length; i++)
+		for (int i = 0; i < mStars.Length; i++)
 		{
 			Image image = mStars[i];
 			image.gameObject.SetActive(false);
@@ -289,7 +289,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 		{
 			for (int i = m_curStars; i < info.starCounts; i++)
 			{
-				SetStars(i + 1, (float)i * 0.2f);
+				SetStars(i + 1, i * 0.2f);
 			}
 			m_curStars = info.starCounts;
 		}
