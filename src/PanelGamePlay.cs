@@ -236,10 +236,9 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 
 	private void SetDefaultStars()
 	{
-		Image[] mStars = m_Stars;
-		for (int i = 0; i < mStars.Length; i++)
+		for (int i = 0; i < m_Stars.Length; i++)
 		{
-			Image image = mStars[i];
+			Image image = m_Stars[i];
 			image.gameObject.SetActive(false);
 			image.transform.localScale = Vector3.zero;
 		}
