@@ -226,9 +226,9 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 	/// </summary>
 	private void SetStars(int _stars, float delay = 0f)
 	{
-		Transform transforms = m_Stars[_stars - 1].transform;
-		transforms.gameObject.SetActive(true);
-		transforms.DOScale(new Vector3(1f, 1f, 1f), 0.2f).SetDelay(delay).OnStart(delegate()
+		Transform star = m_Stars[_stars - 1].transform;
+		star.gameObject.SetActive(true);
+		star.DOScale(new Vector3(1f, 1f, 1f), 0.2f).SetDelay(delay).OnStart(delegate()
 		{
 			UnitySingleton<SoundManager>.Instance.PlaySound2D("星", 1f);
 		});
