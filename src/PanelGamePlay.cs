@@ -179,7 +179,7 @@ public class PanelGamePlay : BaseWindow, IWindowAnimation
 	public void BackToHome()
 	{
 		Hide();
-		SceneManager.LoadScene("Game");
+		SceneManager.LoadScene(GameSceneDefine.Game);
 		Reset();
 	}
 
