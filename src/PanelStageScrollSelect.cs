@@ -259,14 +259,14 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
         RefreshStarText();
         InitStageItemPreview();
         int pageItr = 1;
-        for (int i = 0; i < capacity; i += 6)
+        for (int i = 0; i < capacity; i += maxNumberInPage)
         {
             List<StageIcon> _stageIconList = new List<StageIcon>();
             GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(StageBigPrefab);
             gameObject.transform.SetParent(StageSelect);
             // Only the final page takes the remainder. For example, 14 levels give pages of 6, 6
             // and 2.
-            currentNumberInPage = (TotalPages == pageItr && !isPerfectNumberInPage) ? leftNumberInPage : 6;
+            currentNumberInPage = (TotalPages == pageItr && !isPerfectNumberInPage) ? leftNumberInPage : maxNumberInPage;
             for (int j = 1; j <= currentNumberInPage; j++)
             {
                 GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(StageIconPrefab);
@@ -275,7 +275,7 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
                 _stageIconList.Add(stageIcon);
                 // Icon indices are 1-based and continuous across pages. On page 3 the second icon
                 // is level 14.
-                int bigLevelIndex = (pageItr - 1) * 6 + j;
+                int bigLevelIndex = (pageItr - 1) * maxNumberInPage + j;
                 int levelID = m_levelSystem.GetLevelIDByIndex(bigLevelIndex);
                 stageIcon.SetLevelText(bigLevelIndex.ToString());
                 stageIcon.SetStars(m_levelSystem.GetTotalStarsInBigLevel(bigLevelIndex));
@@ -315,8 +315,8 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
         // For example, 14 levels give 14/6 = 2 full pages and a remainder of 2, so TotalPages
         // becomes 3 and leftNumberInPage 2.
         TotalLevelCounts = m_levelSystem.GetTotalLevels();
-        TotalPages = TotalLevelCounts / 6;
-        leftNumberInPage = TotalLevelCounts % 6;
+        TotalPages = TotalLevelCounts / maxNumberInPage;
+        leftNumberInPage = TotalLevelCounts % maxNumberInPage;
         isPerfectNumberInPage = (leftNumberInPage == 0);
 
         if (!isPerfectNumberInPage)
@@ -332,7 +332,7 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
         if (!m_levelSystem.IsLevelValid(levelIndex))
             currentPage = 1;
         else
-            currentPage = (levelIndex - 1) / 6 + 1;
+            currentPage = (levelIndex - 1) / maxNumberInPage + 1;
     }
 
     private void SwitchPage(bool goLeft)
