@@ -262,16 +262,16 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
         for (int i = 0; i < capacity; i += maxNumberInPage)
         {
             List<StageIcon> _stageIconList = new List<StageIcon>();
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(StageBigPrefab);
-            gameObject.transform.SetParent(StageSelect);
+            GameObject stageBig = UnityEngine.Object.Instantiate<GameObject>(StageBigPrefab);
+            stageBig.transform.SetParent(StageSelect);
             // Only the final page takes the remainder. For example, 14 levels give pages of 6, 6
             // and 2.
             currentNumberInPage = (TotalPages == pageItr && !isPerfectNumberInPage) ? leftNumberInPage : maxNumberInPage;
             for (int j = 1; j <= currentNumberInPage; j++)
             {
-                GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(StageIconPrefab);
-                gameObject2.transform.SetParent(gameObject.transform);
-                StageIcon stageIcon = gameObject2.GetComponent<StageIcon>();
+                GameObject stageIconGo = UnityEngine.Object.Instantiate<GameObject>(StageIconPrefab);
+                stageIconGo.transform.SetParent(stageBig.transform);
+                StageIcon stageIcon = stageIconGo.GetComponent<StageIcon>();
                 _stageIconList.Add(stageIcon);
                 // Icon indices are 1-based and continuous across pages. On page 3 the second icon
                 // is level 14.
