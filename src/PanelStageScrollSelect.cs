@@ -126,9 +126,9 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
         RectTransform rectTransform = StageSelect as RectTransform;
         contentRectWidth = rectTransform.rect.width;
         viewWidth = rectTransform.parent.GetComponent<RectTransform>().rect.width;
-        GridLayoutGroup component = rectTransform.GetComponent<GridLayoutGroup>();
-        cellWidth = component.cellSize.x;
-        cellSpace = component.spacing.x;
+        GridLayoutGroup gridLayout = rectTransform.GetComponent<GridLayoutGroup>();
+        cellWidth = gridLayout.cellSize.x;
+        cellSpace = gridLayout.spacing.x;
         MoveToPage(currentPage);
     }
 
