@@ -139,7 +139,7 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
     /// </summary>
     private float GetAmountOfPage(int page)
     {
-        return Mathf.Clamp01((float)(page - 1) * (cellWidth + cellSpace) / (contentRectWidth - viewWidth));
+        return Mathf.Clamp01((page - 1) * (cellWidth + cellSpace) / (contentRectWidth - viewWidth));
     }
 
     /// <summary>
@@ -262,14 +262,14 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
         for (int i = 0; i < capacity; i += maxNumberInPage)
         {
             List<StageIcon> _stageIconList = new List<StageIcon>();
-            GameObject stageBig = UnityEngine.Object.Instantiate<GameObject>(StageBigPrefab);
+            GameObject stageBig = UnityEngine.Object.Instantiate(StageBigPrefab);
             stageBig.transform.SetParent(StageSelect);
             // Only the final page takes the remainder. For example, 14 levels give pages of 6, 6
             // and 2.
             currentNumberInPage = (TotalPages == pageItr && !isPerfectNumberInPage) ? leftNumberInPage : maxNumberInPage;
             for (int j = 1; j <= currentNumberInPage; j++)
             {
-                GameObject stageIconGo = UnityEngine.Object.Instantiate<GameObject>(StageIconPrefab);
+                GameObject stageIconGo = UnityEngine.Object.Instantiate(StageIconPrefab);
                 stageIconGo.transform.SetParent(stageBig.transform);
                 StageIcon stageIcon = stageIconGo.GetComponent<StageIcon>();
                 _stageIconList.Add(stageIcon);
