@@ -379,10 +379,10 @@ public class PanelStageScrollSelect : BaseWindow, IWindowAnimation
     private void InitStageItemPreview()
     {
         // Screenshots are preloaded for every difficulty, in ascending ID order.
-        var EnumList = Enum.GetValues(typeof(GameDifficulty));
-        foreach (var i in EnumList)
+        var difficulties = Enum.GetValues(typeof(GameDifficulty));
+        foreach (var difficulty in difficulties)
         {
-            List<int> _levelIDs = LevelScoreMgr.Instance.GetLevelIDs((GameDifficulty) i).OrderBy(id => id).ToList();
+            List<int> _levelIDs = LevelScoreMgr.Instance.GetLevelIDs((GameDifficulty) difficulty).OrderBy(id => id).ToList();
 
             foreach (int _id in _levelIDs)
             {
