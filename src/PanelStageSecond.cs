@@ -105,21 +105,20 @@ public class PanelStageSecond : BaseWindow, IWindowAnimation
         // Preview textures are taken from the PanelStageScrollSelect window.
         var window = UIManager.Instance.GetWindow<PanelStageScrollSelect> (false);
         for (int i = 0; i < 3; i++) {
-            var index1 = index;
             var item = m_stageItems[i];
-            var levelID = m_levelSystem.GetLevelIDByIndex (index1, item.GetDifficulty ());
+            var levelID = m_levelSystem.GetLevelIDByIndex (index, item.GetDifficulty ());
             // -1 means the level has no entry in this difficulty, so the item is hidden instead of
             // shown empty.
             if (levelID == -1) {
                 item.gameObject.SetActive (false);
                 continue;
             }
-            item.SetLevelIndex (index1);
-            item.SetStars (LevelScoreMgr.Instance.GetStarCounts (index1, item.GetDifficulty ()));
+            item.SetLevelIndex (index);
+            item.SetStars (LevelScoreMgr.Instance.GetStarCounts (index, item.GetDifficulty ()));
             item.SetSelected (false);
             item.SetPreview (window.GetStageItemPreview (levelID));
             // The entry is locked while this difficulty is not yet opened for the level.
-            item.SetLock (!LevelScoreMgr.Instance.IsOpened (index1, item.GetDifficulty ()));
+            item.SetLock (!LevelScoreMgr.Instance.IsOpened (index, item.GetDifficulty ()));
             item.gameObject.SetActive (true);
         }
     }
