@@ -196,13 +196,13 @@ public class PanelStageSelect : BaseWindow, IWindowAnimation
 		}
 		for (int i = 0; i < currentNumberInPage; i++) {
 			var index = offset + i - 1;
-			var leveID = m_levelSystem.GetLevelIDByIndex (index);
+			var levelID = m_levelSystem.GetLevelIDByIndex (index);
 			m_stageItems[i].SetLevelIndex (index);
-			m_stageItems[i].SetLevel (leveID);
+			m_stageItems[i].SetLevel (levelID);
 			m_stageItems[i].ChangeMode (m_levelSystem.GetCurrentMode ());
 			m_stageItems[i].SetStars (LevelScoreMgr.Instance.GetStarCounts (index, m_levelSystem.GetCurrentMode ()));
 			m_stageItems[i].SetSelected (false);
-			m_stageItems[i].SetPreview (GetStageItemPreview (leveID));
+			m_stageItems[i].SetPreview (GetStageItemPreview (levelID));
 			m_stageItems[i].gameObject.SetActive (true);
 		}
 	}
