@@ -286,8 +286,8 @@ public class PanelStageSelect : BaseWindow, IWindowAnimation
 	private void InitStageItemPreview () {
 		// Covers every difficulty, keyed by level ID. Dictionary.Add throws on a repeated ID, so
 		// IDs must be unique across difficulties. Levels with no screenshot are skipped.
-		Array arry = Enum.GetValues (typeof (GameDifficulty));
-		foreach (var value in arry) {
+		Array difficulties = Enum.GetValues (typeof (GameDifficulty));
+		foreach (var value in difficulties) {
 			var difficulty = (GameDifficulty) value;
 			var Levels = LevelScoreMgr.Instance.GetLevelIDs (difficulty).OrderBy (i => i).ToList ();
 			foreach (var levelID in Levels) {
