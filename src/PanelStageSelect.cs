@@ -289,8 +289,8 @@ public class PanelStageSelect : BaseWindow, IWindowAnimation
 		Array difficulties = Enum.GetValues (typeof (GameDifficulty));
 		foreach (var value in difficulties) {
 			var difficulty = (GameDifficulty) value;
-			var Levels = LevelScoreMgr.Instance.GetLevelIDs (difficulty).OrderBy (i => i).ToList ();
-			foreach (var levelID in Levels) {
+			var levelIDs = LevelScoreMgr.Instance.GetLevelIDs (difficulty).OrderBy (i => i).ToList ();
+			foreach (var levelID in levelIDs) {
 				var texture2d = Resources.Load ($"LevelScreenShot/{levelID}") as Texture2D;
 				if (texture2d != null) {
 					m_stageItemPreview.Add (levelID, texture2d);
