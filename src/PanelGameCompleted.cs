@@ -70,7 +70,7 @@ public class PanelGameCompleted : BaseWindow, IWindowAnimation
             NextLevelBtn.interactable = false;
         }
         LevelSystem sys = AppSystem.GetSystem<LevelSystem>();
-        int _curlevel = sys.GetCurrentLevelIndex();
+        int _curLevelIndex = sys.GetCurrentLevelIndex();
         GameDifficulty _curMode = sys.GetCurrentMode();
         StatisticsHelper.EnterType _enterType = sys.GetEnterType();
         StatisticsHelper.CompleteType _completeType =  StatisticsHelper.CompleteType.fail; 
@@ -100,7 +100,7 @@ public class PanelGameCompleted : BaseWindow, IWindowAnimation
             }
         }
         // The time is seconds since SetEnterType was called.
-        StatisticsHelper.CompleteLevel(_curlevel, _curMode, m_scoreInfo.starCounts, _completeType, !LevelScoreMgr.Instance.HasPlayed(_curlevel, _curMode), LevelCtr.instance.levelStepsUsed, Time.realtimeSinceStartup - sys.GetEnterTime());
+        StatisticsHelper.CompleteLevel(_curLevelIndex, _curMode, m_scoreInfo.starCounts, _completeType, !LevelScoreMgr.Instance.HasPlayed(_curLevelIndex, _curMode), LevelCtr.instance.levelStepsUsed, Time.realtimeSinceStartup - sys.GetEnterTime());
     }
 
     protected override void OnAfterShow(UIWindowContextData showData)
