@@ -24,14 +24,14 @@ public class Ground2Data : GroundData
     public override void SetItemsDataFromGameObject(GameObject o, ItemsTpye t)
     {
         base.SetItemsDataFromGameObject(o, t);
-        Transform left1 = o.transform.GetChild(0);
-        Transform top1 = o.transform.GetChild(1);
-        Transform right1 = o.transform.GetChild(2);
+        Transform leftTr = o.transform.GetChild(0);
+        Transform topTr = o.transform.GetChild(1);
+        Transform rightTr = o.transform.GetChild(2);
         // The fields are filled in a different order from the GetChild calls, but each child still
         // goes to its own field.
-        left = new Trasnform_PSRData(left1);
-        right = new Trasnform_PSRData(right1);
-        top = new Trasnform_PSRData(top1);
+        left = new Trasnform_PSRData(leftTr);
+        right = new Trasnform_PSRData(rightTr);
+        top = new Trasnform_PSRData(topTr);
     }
 
     /// <summary>
@@ -41,14 +41,14 @@ public class Ground2Data : GroundData
     public override void SetGameObjectWithItemsData(GameObject o)
     {
         base.SetGameObjectWithItemsData(o);
-        Transform left1 = o.transform.GetChild(0);
-        Transform top1 = o.transform.GetChild(1);
-        Transform right1 = o.transform.GetChild(2);
+        Transform leftTr = o.transform.GetChild(0);
+        Transform topTr = o.transform.GetChild(1);
+        Transform rightTr = o.transform.GetChild(2);
         // The three fields must have been saved or deserialized first, otherwise this throws on
         // null.
-        left.SetTrByData(left1);
-        top.SetTrByData(top1);
-        right.SetTrByData(right1);
+        left.SetTrByData(leftTr);
+        top.SetTrByData(topTr);
+        right.SetTrByData(rightTr);
     }
 }
 
