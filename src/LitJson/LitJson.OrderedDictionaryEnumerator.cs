@@ -18,7 +18,7 @@ namespace LitJson
 
         public object Current
         {
-            get { return (object)this.Entry; }
+            get { return this.Entry; }
         }
 
         public DictionaryEntry Entry
@@ -26,30 +26,30 @@ namespace LitJson
             get
             {
                 KeyValuePair<string, JsonData> keyValuePair = this.list_enumerator.Current;
-                return new DictionaryEntry((object)keyValuePair.Key, (object)keyValuePair.Value);
+                return new DictionaryEntry(keyValuePair.Key, keyValuePair.Value);
             }
         }
 
         public object Key
         {
-            get { return (object)this.list_enumerator.Current.Key; }
+            get { return this.list_enumerator.Current.Key; }
         }
 
         public object Value
         {
-            get { return (object)this.list_enumerator.Current.Value; }
+            get { return this.list_enumerator.Current.Value; }
         }
 
         public bool MoveNext()
         {
             // Advancing and resetting go straight to the wrapped enumerator, so its position and
             // any Reset exception apply here unchanged.
-            return ((IEnumerator)this.list_enumerator).MoveNext();
+            return this.list_enumerator.MoveNext();
         }
 
         public void Reset()
         {
-            ((IEnumerator)this.list_enumerator).Reset();
+            this.list_enumerator.Reset();
         }
     }
 }
