@@ -17,11 +17,11 @@ public class ItemsDataMgr : MonoBehaviour
     {
         // The object must carry ItemTypeOnGameObj, and its type must have an ItemsTable entry.
         // Otherwise this throws.
-        ItemsTpye item = o.GetComponent<ItemTypeOnGameObj>().itemTpye;
-        System.Type type = ItemsTable.table[item].dataType;
+        ItemsTpye itemType = o.GetComponent<ItemTypeOnGameObj>().itemTpye;
+        System.Type type = ItemsTable.table[itemType].dataType;
         // The data class needs a public parameterless constructor for Activator to create it.
         ItemsData itemData = (ItemsData)System.Activator.CreateInstance(type);
-        itemData.SetItemsDataFromGameObject(o, item);
+        itemData.SetItemsDataFromGameObject(o, itemType);
         return itemData;
     }
 
@@ -40,20 +40,20 @@ public class ItemsDataMgr : MonoBehaviour
         {
             parent = GameObject.Find("Items").transform;
         }
-        ItemsTpye item = data.itemsTpye;
+        ItemsTpye itemType = data.itemsTpye;
         GameObject prefab = null;
         // Prefabs are cached per type in a static dictionary, so each one is loaded from Resources
         // only once per run.
-        if (prefabs.ContainsKey(item))
+        if (prefabs.ContainsKey(itemType))
         {
-            prefab = prefabs[item];
+            prefab = prefabs[itemType];
         }
         else
         {
             // The path is built as Resources/Prefabs/ plus the name from the table. If the prefab
             // is missing, null is cached and Instantiate then fails.
-            prefab = Resources.Load<GameObject>(Defines.prefabsFolderPath + ItemsTable.table[item].prefabName);
-            prefabs.Add(item, prefab);
+            prefab = Resources.Load<GameObject>(Defines.prefabsFolderPath + ItemsTable.table[itemType].prefabName);
+            prefabs.Add(itemType, prefab);
         }
 
         // Passing false keeps the prefab's local transform under the parent rather than its world
