@@ -299,9 +299,9 @@ public static class LevelHelper
     }
 
 
-    public static string GetLevelPath(int l)
+    public static string GetLevelPath(int levelID)
     {
-        return Defines.levelScenePath + Defines.levelPreName + l.ToString() + Defines.fileSuffix;
+        return Defines.levelScenePath + Defines.levelPreName + levelID.ToString() + Defines.fileSuffix;
     }
 
 
